@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interactivity;
+using System.Windows.Controls;
+using System.Reflection;
+using System.Collections.Generic;
+
+namespace FTM.Shared.Controls.WPFBehaviors
+{
+    /// <summary>
+    /// Lets a ListBox jump to items by typing: each key press selects the next item whose
+    /// NavigationField value starts with that key.
+    /// </summary>
+    public class NavigateToItemsByKeyboardBehavior : Behavior<ListBox>
+    {
+        /// <summary>
+        /// Name of a public property on the item type; its value is compared, upper-cased, against
+        /// the pressed key.
+        /// </summary>
+        public static readonly DependencyProperty NavigationFieldProperty =
+                DependencyProperty.Register(nameof(NavigationField), typeof(string), typeof(NavigateToItemsByKeyboardBehavior),
+                new PropertyMetadata(string.Empty));
+
+        public string NavigationField
+        {
+            get { return (string)GetValue(NavigationFieldProperty); }
+            set { SetValue(NavigationFieldProperty, value); }
+        }
+
+        protected override void OnAttached()
+        {
+            AssociatedObject.KeyDown += OnAssociatedObjectKeyUp;
+
+        }
+
+        protected override void OnDetaching()
+        {
+            AssociatedObject.KeyDown -= OnAssociatedObjectKeyUp;
+        }
+
+        private void OnAssociatedObjectKeyUp(object sender, KeyEventArgs e)
+        {
+            var key = e.Key.ToString();
+            // The property is looked up on the first item's type, so all items are expected to
+            // share that type; an empty list yields no property and keeps the selection.
+            var itemType = AssociatedObject.Items?.Count > 0 ? AssociatedObject.Items.GetItemAt(0)?.GetType() : null;
+            var navField = itemType?.GetProperties().FirstOrDefault(x => x.Name.Equals(NavigationField));
+            // F is marked handled here; every other key keeps routing.
+            e.Handled = e.Key.Equals(Key.F);
+            AssociatedObject.SelectedItem = SetSelectedItem(key, navField);
+            (AssociatedObject.ItemContainerGenerator.ContainerFromItem(AssociatedObject.SelectedItem) as ListBoxItem)?.Focus();
+        }
+
+        /// <summary>
+        /// Returns the item to select, or the current selection when there is no property, no key
+        /// or no match.
+        /// </summary>
+        private object SetSelectedItem(string key, PropertyInfo property)
+        {
+            if (null != property && !string.IsNullOrEmpty(key))
+            {
+                // Collects matches in item order, keyed by the upper-cased value. A pressed "A" is
+                // compared as the string "A", so "Alice" and "ANN" both match.
+                var itemsByPropertyValues = new Dictionary<string, object>();
+                foreach (var themeColor in AssociatedObject.Items)
+                {
+                    var propertyValue = property.GetValue(themeColor)?.ToString().ToUpper();
+                    if ((propertyValue?.StartsWith(key) ?? false))
+                    {
+                        itemsByPropertyValues.Add(propertyValue, themeColor);
+                    }
+                }
+                var selectedItemProperty = AssociatedObject.SelectedItem != null
+                    ? property.GetValue(AssociatedObject.SelectedItem)?.ToString().ToUpper()
+                    : null;
+                // When the current item already matches, step to the following match and wrap to
+                // the first after the last one, so repeated presses cycle through the matches.
+                if (selectedItemProperty?.StartsWith(key) ?? false)
+                {
+                    var targetEnum = itemsByPropertyValues.GetEnumerator();
+                    while (targetEnum.MoveNext())
+                    {
+                        var value = targetEnum.Current;
+                        if (value.Key.Equals(selectedItemProperty))
+                        {
+                            return (!targetEnum.MoveNext()) ? itemsByPropertyValues.FirstOrDefault().Value : targetEnum.Current.Value;
+                        }
+                    }
+                }
+                else if (itemsByPropertyValues.Count > 0)
+                {
+                    return itemsByPropertyValues.FirstOrDefault().Value;
+                }
+            }
+            return AssociatedObject.SelectedItem;
+        }
+    }
+}
