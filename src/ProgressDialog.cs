@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using FTM.Shared.ResXResources;
 
 namespace FTM.Shared.Controls
 {

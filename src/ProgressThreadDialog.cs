@@ -164,6 +164,22 @@ namespace FTM.Shared.Controls
 			progressDlg.DialogResult = workCompleted ? DialogResult.OK : DialogResult.Cancel;
 		}
 
+		/// <summary>
+		/// Shows the dialog modally. The dialog starts ThreadMain once it is loaded.
+		/// </summary>
+		public DialogResult ShowDialog(IWin32Window owner)
+		{
+			return progressDlg.ShowDialog(owner);
+		}
+
+		/// <summary>
+		/// Sets whether the user can cancel the dialog.
+		/// </summary>
+		public void SetCancellable(bool enabled)
+		{
+			progressDlg.SetCancellable(enabled);
+		}
+
 		public ManualResetEvent CancelEvent
 		{
 			get { return progressDlg.CancelEvent; }
