@@ -55,11 +55,14 @@ namespace FTM.Shared.Controls
     }
 
     async Task<int> WaitSearchComplete(IFtmPersonSortedList provider, string personName, bool isUseReversedName) {
+      // This search's own token: by the time the result arrives, a newer call may have replaced the
+      // source.
+      var token = _cancellationTokenSource.Token;
       try {
         var foundPersonIndex = await RunSearchTask(personName, provider, isUseReversedName);
                   
         // A result that arrives after cancellation is not reported to the UI.
-        _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+        token.ThrowIfCancellationRequested();
         _iSearchUIInterface.SearchResult(foundPersonIndex); 
         return foundPersonIndex;
       } 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using FTM.Services;
-using FTM.Sync;
 
 
 namespace FTM.Shared.Controls {
@@ -133,6 +132,9 @@ namespace FTM.Shared.Controls {
 
     protected override void OnKeyDown(KeyEventArgs e)
     {
+      // Cleared so that only a character from this keystroke raises the event on key up. Preview
+      // key down has already seen the pending info of the last keystroke.
+      _info = null;
       if (e.KeyCode == Keys.Return)
       {
         if (_suggestionDisplayed)
@@ -174,8 +176,6 @@ namespace FTM.Shared.Controls {
         }
 
         _keyData = e.KeyData;
-        // Cleared so that only a character from this keystroke raises the event on key up.
-        _info = null;
         base.OnKeyDown(e);
       }
     }
@@ -200,12 +200,14 @@ namespace FTM.Shared.Controls {
           }
 
           if (_readyForFill) {
-            // Text does not yet hold the pressed character, so it is appended. "Ann Sm" plus 'i'
-            // gives "Ann Smi", with the fill starting at 4.
-            String checkText = Text + e.KeyChar.ToString();            
+            // Text does not yet hold the pressed character, so it is appended after dropping a
+            // selected tail, which the character replaces. "Ann Sm" plus 'i' gives "Ann Smi", with
+            // the fill starting at 4.
+            String checkText = Text;
             if (SelectedText != null && SelectedText.Length > 0 && checkText.LastIndexOf(SelectedText) == checkText.Length - SelectedText.Length) {
               checkText = checkText.Substring(0, checkText.LastIndexOf(SelectedText));
             }
+            checkText += e.KeyChar.ToString();
             
             _fillBeginPos = checkText.LastIndexOf(' ') + 1;
             String fillBegin = _fillBegin + e.KeyChar.ToString();
@@ -226,11 +228,10 @@ namespace FTM.Shared.Controls {
       if (_eventRefired) {
         _eventRefired = false;
       } else {
-        // The event is raised once per keystroke and _info is cleared. Base OnKeyUp is skipped in
-        // that case.
+        // The event is raised once per keystroke; _info stays pending until the next key down, so a
+        // Return can accept the suggestion. Base OnKeyUp is skipped in that case.
         if (_info != null && ReadyForFastFill != null) {
           ReadyForFastFill(this, new EventArgs<FastFillInfo>(_info));
-          _info = null;
         } else {
           base.OnKeyUp(e);
 

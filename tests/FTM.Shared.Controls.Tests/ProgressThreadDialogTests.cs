@@ -17,13 +17,19 @@ namespace FTM.Shared.Controls.Tests
 
             protected override void ThreadMain()
             {
-                Dialog = Application.OpenForms.OfType<ProgressDialog>().Single();
-                Update(ProgressUpdateType.SetMaximum, 20, null, null);
-                Update(ProgressUpdateType.SetText, 1, null, "b.txt");
-                Update(ProgressUpdateType.SetText, 0, "step", "Step 2");
-                Update(ProgressUpdateType.SetStep, 10, null, null);
-                Update(ProgressUpdateType.Increment, 2, null, null);
-                CloseDialog(true);
+                try
+                {
+                    Dialog = Application.OpenForms.OfType<ProgressDialog>().Single(f => f.Controls.ContainsKey("step"));
+                    Update(ProgressUpdateType.SetMaximum, 20, null, null);
+                    Update(ProgressUpdateType.SetText, 1, null, "b.txt");
+                    Update(ProgressUpdateType.SetText, 0, "step", "Step 2");
+                    Update(ProgressUpdateType.SetStep, 10, null, null);
+                    Update(ProgressUpdateType.Increment, 2, null, null);
+                }
+                finally
+                {
+                    CloseDialog(true);
+                }
             }
         }
 
@@ -33,11 +39,13 @@ namespace FTM.Shared.Controls.Tests
             {
             }
 
+            public ProgressDialog Dialog;
+
             protected override void ThreadMain()
             {
                 SetCancellable(true);
-                var dialog = Application.OpenForms.OfType<ProgressDialog>().Single();
-                dialog.Invoke(new MethodInvoker(() => ((Button)dialog.CancelButton).PerformClick()));
+                Dialog = Application.OpenForms.OfType<ProgressDialog>().Single(f => f.Text == "Cancelled" && f.Visible);
+                Dialog.Invoke(new MethodInvoker(() => ((Button)Dialog.CancelButton).PerformClick()));
                 CancelEvent.WaitOne();
             }
         }
@@ -68,6 +76,7 @@ namespace FTM.Shared.Controls.Tests
 
             Assert.False(work.WorkCompleted);
             Assert.True(work.IsCancelling);
+            work.Dialog.Dispose();
         }
     }
 }

@@ -35,7 +35,7 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Same(list.Items[1], list.FocusedItem);
 
                 list.SelectItemByIndex(7);
-                Assert.Equal(1, list.SelectedIndices.Count);
+                Assert.Single(list.SelectedIndices);
                 Assert.Same(list.Items[1], list.FocusedItem);
             }
         }

@@ -1,0 +1,9 @@
+namespace MyFamily.Shared.Interfaces
+{
+	/// <summary>
+	/// A person of the host's family tree.
+	/// </summary>
+	public interface IPerson
+	{
+	}
+}
