@@ -1,4 +1,4 @@
-using MyFamily.Shared.Interfaces;
+using FTM.Shared;
 
 namespace FTM.Data.Sort
 {

@@ -18,10 +18,8 @@ using TaldaTor.Shared;
 using FTM.Data;
 using static FTM.Shared.Utils;
 using TXTextControl;
-using FTM.Shared.Graphics;
 using System.Drawing;
 using FTM.Shared.WinForms;
-using FTM.Shared.Configuration;
 using FTM.Shared.Controls;
 using InstallerLib;
 
@@ -226,7 +224,7 @@ namespace FTM.UI.Common
 
             if (wordDictionary != null)
             {
-                string location = Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOf('\\'));
+                string location = Path.GetDirectoryName(Application.ExecutablePath);
                 wordDictionary.DictionaryFolder = location + "\\dic";
             }
         }
@@ -1712,7 +1710,7 @@ namespace FTM.UI.Common
 
                     if (wordDictionary != null)
                     {
-                        string location = Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOf('\\'));
+                        string location = Path.GetDirectoryName(Application.ExecutablePath);
                         wordDictionary.DictionaryFolder = location + "\\dic";
                     }
                 }
@@ -1738,7 +1736,7 @@ namespace FTM.UI.Common
                     }
                 }
 
-                string location = Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOf('\\'));
+                string location = Path.GetDirectoryName(Application.ExecutablePath);
                 spelling.Text = this.rtb.Text;
                 spelling.Dictionary.DictionaryFolder = location + "\\dic";
 

@@ -1,4 +1,4 @@
-namespace MyFamily.Shared.Interfaces
+namespace FTM.Shared
 {
 	/// <summary>
 	/// A person of the host's family tree.
