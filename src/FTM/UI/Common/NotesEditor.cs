@@ -224,7 +224,7 @@ namespace FTM.UI.Common
 
             if (wordDictionary != null)
             {
-                string location = Path.GetDirectoryName(Application.ExecutablePath);
+                string location = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
                 wordDictionary.DictionaryFolder = location + "\\dic";
             }
         }
@@ -1696,12 +1696,12 @@ namespace FTM.UI.Common
                 try
                 {
                     spelling = new Spelling();
-                    spelling.Dictionary.DictionaryFile = GlobalStrings.SpellCheckDictionaryName;
                     wordDictionary = new WordDictionary();
 
                     if (spelling != null)
                     {
                         spelling.Dictionary = wordDictionary;
+                        spelling.Dictionary.DictionaryFile = GlobalStrings.SpellCheckDictionaryName;
                         spelling.DeletedWord += new Spelling.DeletedWordEventHandler(spelling_DeletedWord);
                         spelling.EndOfText += new Spelling.EndOfTextEventHandler(spelling_EndOfText);
                         spelling.ReplacedWord += new Spelling.ReplacedWordEventHandler(spelling_ReplacedWord);
@@ -1710,7 +1710,7 @@ namespace FTM.UI.Common
 
                     if (wordDictionary != null)
                     {
-                        string location = Path.GetDirectoryName(Application.ExecutablePath);
+                        string location = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
                         wordDictionary.DictionaryFolder = location + "\\dic";
                     }
                 }
@@ -1736,7 +1736,7 @@ namespace FTM.UI.Common
                     }
                 }
 
-                string location = Path.GetDirectoryName(Application.ExecutablePath);
+                string location = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
                 spelling.Text = this.rtb.Text;
                 spelling.Dictionary.DictionaryFolder = location + "\\dic";
 
