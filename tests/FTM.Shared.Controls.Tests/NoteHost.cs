@@ -87,14 +87,25 @@ namespace FTM.Shared.Controls.Tests
 
     internal class Media : Record, IMedia
     {
-        public Media(string caption, string filename) : base(caption)
+        public Media(string caption, string filename, int id = 0) : base(caption)
         {
             Caption = caption;
             Filename = filename;
+            ID = id;
         }
 
+        public int ID { get; }
         public string Caption { get; }
         public string Filename { get; }
+        public IList<string> Categories { get; } = new List<string>();
+    }
+
+    internal class TaskItem : ITask, IOwned
+    {
+        public int ID { get; set; }
+        public string Text { get; set; }
+        public IList<string> Categories { get; } = new List<string>();
+        public object Owner { get; set; }
     }
 
     internal class FactType : IFactType
@@ -122,9 +133,22 @@ namespace FTM.Shared.Controls.Tests
         public readonly List<Fact> FactList = new List<Fact>();
         public readonly List<object> Removed = new List<object>();
 
+        public readonly Dictionary<CategoryType, IList<string>> CategoryLists = new Dictionary<CategoryType, IList<string>>
+        {
+            { CategoryType.Media, new List<string>() },
+            { CategoryType.Location, new List<string>() },
+        };
+
         public bool IsReadOnly { get; set; }
         public IFactCollection Facts => this;
         public bool Exists(object record) => !Removed.Contains(record);
         public IFact Get(int id) => FactList.Find(f => f.ID == id);
+        public IList<string> GetCategories(CategoryType type) => CategoryLists[type];
+
+        public int? GetCategoryId(CategoryType type, string name)
+        {
+            int index = CategoryLists[type].IndexOf(name);
+            return index < 0 ? (int?)null : index + 1;
+        }
     }
 }

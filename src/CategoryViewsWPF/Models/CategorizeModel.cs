@@ -1,5 +1,5 @@
 using FTM.Shared.Controls.CategoryViewsWPF.TypesAndDTO;
-using TaldaTor.Shared.Interfaces;
+using MyFamily.Shared.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -79,5 +79,11 @@ namespace FTM.Shared
 		public static string Close => ResourceManager.GetString(nameof(Close), Culture);
 
 		public static string SymbolsTitle => ResourceManager.GetString(nameof(SymbolsTitle), Culture);
+
+		public static string AreYouSureYouWantToDeleteTheCategory => ResourceManager.GetString(nameof(AreYouSureYouWantToDeleteTheCategory), Culture);
+
+		public static string CategorizeMediaTitle => ResourceManager.GetString(nameof(CategorizeMediaTitle), Culture);
+
+		public static string CategoryLocationCaption => ResourceManager.GetString(nameof(CategoryLocationCaption), Culture);
 	}
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace FTM.Shared
 {
 	/// <summary>
@@ -5,8 +7,22 @@ namespace FTM.Shared
 	/// </summary>
 	public interface IMedia
 	{
+		int ID { get; }
+
+		/// <summary>
+		/// The names of the media categories the item is in; callers change the list in place.
+		/// </summary>
+		IList<string> Categories { get; }
+
 		string Caption { get; }
 
 		string Filename { get; }
+	}
+
+	/// <summary>
+	/// A record that holds media, such as a person's media list.
+	/// </summary>
+	public interface IMediaContainer
+	{
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
 using TaldaTor.Shared.Data;
 
@@ -36,6 +38,14 @@ namespace FTM.Shared
 				}
 				return box.Rtf;
 			}
+		}
+
+		/// <summary>
+		/// The application's help file, beside the program.
+		/// </summary>
+		public static string GetHelpFilePath()
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help.chm");
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FTM.Shared;
 
 namespace MyFamily.Shared.Interfaces
@@ -18,6 +19,25 @@ namespace MyFamily.Shared.Interfaces
 		/// Whether the record is still part of the tree.
 		/// </summary>
 		bool Exists(object record);
+
+		/// <summary>
+		/// The tree's category names of the type: the live list, which callers change in place.
+		/// </summary>
+		IList<string> GetCategories(CategoryType type);
+
+		/// <summary>
+		/// The id of the named category, or null when there is none.
+		/// </summary>
+		int? GetCategoryId(CategoryType type, string name);
+	}
+
+	/// <summary>
+	/// What a category list sorts: media, or research tasks by location.
+	/// </summary>
+	public enum CategoryType
+	{
+		Media,
+		Location,
 	}
 
 	/// <summary>
