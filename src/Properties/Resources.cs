@@ -6,11 +6,11 @@ namespace FTM.Shared.Controls.Properties
 	/// <summary>
 	/// The library's own English strings, read from Resources.resx.
 	/// </summary>
-	internal static class Resources
+	public static class Resources
 	{
 		private static ResourceManager resourceManager;
 
-		internal static ResourceManager ResourceManager
+		public static ResourceManager ResourceManager
 		{
 			get
 			{
@@ -22,22 +22,22 @@ namespace FTM.Shared.Controls.Properties
 			}
 		}
 
-		internal static CultureInfo Culture { get; set; }
+		public static CultureInfo Culture { get; set; }
 
-		internal static string MediaCategoryHelpPath => ResourceManager.GetString(nameof(MediaCategoryHelpPath), Culture);
+		public static string MediaCategoryHelpPath => ResourceManager.GetString(nameof(MediaCategoryHelpPath), Culture);
 
-		internal static string MessageAddCategoryEnterName => ResourceManager.GetString(nameof(MessageAddCategoryEnterName), Culture);
+		public static string MessageAddCategoryEnterName => ResourceManager.GetString(nameof(MessageAddCategoryEnterName), Culture);
 
-		internal static string MessageAddCategoryExist => ResourceManager.GetString(nameof(MessageAddCategoryExist), Culture);
+		public static string MessageAddCategoryExist => ResourceManager.GetString(nameof(MessageAddCategoryExist), Culture);
 
-		internal static string SummaryCategoryName => ResourceManager.GetString(nameof(SummaryCategoryName), Culture);
+		public static string SummaryCategoryName => ResourceManager.GetString(nameof(SummaryCategoryName), Culture);
 
-		internal static string TaskCategoryHelpPath => ResourceManager.GetString(nameof(TaskCategoryHelpPath), Culture);
+		public static string TaskCategoryHelpPath => ResourceManager.GetString(nameof(TaskCategoryHelpPath), Culture);
 
-		internal static string TitleAlertDelecteCategory => ResourceManager.GetString(nameof(TitleAlertDelecteCategory), Culture);
+		public static string TitleAlertDelecteCategory => ResourceManager.GetString(nameof(TitleAlertDelecteCategory), Culture);
 
-		internal static string TitleWindowAddCategory => ResourceManager.GetString(nameof(TitleWindowAddCategory), Culture);
+		public static string TitleWindowAddCategory => ResourceManager.GetString(nameof(TitleWindowAddCategory), Culture);
 
-		internal static string TitleWindowRenameCategory => ResourceManager.GetString(nameof(TitleWindowRenameCategory), Culture);
+		public static string TitleWindowRenameCategory => ResourceManager.GetString(nameof(TitleWindowRenameCategory), Culture);
 	}
 }

@@ -16,7 +16,7 @@ namespace FTM.Shared.Controls.Tests
         /// </summary>
         private static void CheckSpelling(string text, Action<Form, NotesEditor, Record> check)
         {
-            RegistryManager.IsStarterEdition = false;
+            SetStarterEdition(false);
             try
             {
                 var person = new Person("Ann Smith").WithNote(NoteType.General, text);
@@ -38,8 +38,16 @@ namespace FTM.Shared.Controls.Tests
             }
             finally
             {
-                RegistryManager.IsStarterEdition = true;
+                SetStarterEdition(true);
             }
+        }
+
+        /// <summary>
+        /// The edition is set by the test alone; the library's surface offers no way to change it.
+        /// </summary>
+        private static void SetStarterEdition(bool value)
+        {
+            typeof(RegistryManager).GetProperty(nameof(RegistryManager.IsStarterEdition)).SetValue(null, value);
         }
 
         private static void Press(Form suggestions, string button, string suggestion = null)

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 
 namespace FTM.Shared
 {
@@ -36,5 +37,21 @@ namespace FTM.Shared
 		public static Bitmap notes_underline_enabled => Blank();
 
 		public static Bitmap print_sm => Blank();
+
+		/// <summary>
+		/// The grab (drag) cursor: the bytes of a blank 32 x 32 cursor file.
+		/// </summary>
+		public static byte[] grab
+		{
+			get
+			{
+				using (var stream = typeof(GlobalResources).Assembly.GetManifestResourceStream("FTM.Shared.grab.cur"))
+				using (var bytes = new MemoryStream())
+				{
+					stream.CopyTo(bytes);
+					return bytes.ToArray();
+				}
+			}
+		}
 	}
 }

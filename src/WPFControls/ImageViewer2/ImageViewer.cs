@@ -812,6 +812,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             // does not queue InteralSetZoom, which would otherwise move the viewport again from
             // inside a viewport change.
             SetInternalCurrentValue(ZoomProperty, zoom);
+            UpdateScrollBars();
         }
 
         private void SetPicturePosition(System.Windows.Point pos, bool isUpdate = true)

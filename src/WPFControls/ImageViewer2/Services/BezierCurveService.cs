@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using FTM.Shared.Controls.WPFControls.ImageViewer2.Interfaces;
 
 namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using FTM.Shared.Controls.WPFControls.ImageViewer2.Interfaces;
 
 namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
 {
