@@ -15,6 +15,8 @@ namespace Microsoft.Practices.CompositeUI
 
 		public State State { get; } = new State();
 
+		public ServiceCollection Services { get; } = new ServiceCollection();
+
 		public WorkItem Parent
 		{
 			get { return _parent; }
@@ -38,6 +40,27 @@ namespace Microsoft.Practices.CompositeUI
 		{
 			get { return _values.TryGetValue(key, out var value) ? value : null; }
 			set { _values[key] = value; }
+		}
+	}
+
+	/// <summary>
+	/// The services of a work item, one per type.
+	/// </summary>
+	public class ServiceCollection
+	{
+		private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
+
+		public void Add<TService>(TService service)
+		{
+			_services[typeof(TService)] = service;
+		}
+
+		/// <summary>
+		/// The service of the type, or null when the work item has none.
+		/// </summary>
+		public TService Get<TService>()
+		{
+			return _services.TryGetValue(typeof(TService), out var service) ? (TService)service : default(TService);
 		}
 	}
 

@@ -85,5 +85,7 @@ namespace FTM.Shared
 		public static string CategorizeMediaTitle => ResourceManager.GetString(nameof(CategorizeMediaTitle), Culture);
 
 		public static string CategoryLocationCaption => ResourceManager.GetString(nameof(CategoryLocationCaption), Culture);
+
+		public static string NewWatermark => ResourceManager.GetString(nameof(NewWatermark), Culture);
 	}
 }

@@ -8,5 +8,14 @@ namespace FTM.Shared.Commands
 		Null,
 		MediaList,
 		Task,
+		User,
+	}
+
+	/// <summary>
+	/// What an edit command does.
+	/// </summary>
+	public enum CommandOperationType
+	{
+		Edit,
 	}
 }
