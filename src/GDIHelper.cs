@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Interop;
-using FTM.Shared.Media;
 using Microsoft.Win32.SafeHandles;
 
 namespace FTM.Shared.Controls

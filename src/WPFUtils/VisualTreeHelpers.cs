@@ -33,5 +33,23 @@ namespace FTM.Shared.Controls.WPFUtils
         {
             return FindVisualParent<T>(child, e => e.Name == name);
         }
+
+        /// <summary>
+        /// Searches the visual subtree below the element depth-first, in child order, and returns
+        /// the first element that passes match, or null.
+        /// </summary>
+        public static UIElement FirstChild(this DependencyObject parent, Func<UIElement, bool> match)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is UIElement element && match(element))
+                    return element;
+                var found = child.FirstChild(match);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
     }
 }

@@ -33,8 +33,4 @@ namespace FTM.Shared.Controls.WPFTools.DragDrop
     }
 
 
-    /// <summary>
-    /// Handler signature for drops back onto the list the item came from.
-    /// </summary>
-    public delegate void DropToSameListEventHandler( Object sender, DropToSameListEventArgs e );
 }

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace FTM.Shared
+{
+	/// <summary>
+	/// The application's observable collection.
+	/// </summary>
+	public class ObservableCollectionEx<T> : ObservableCollection<T>
+	{
+	}
+}
