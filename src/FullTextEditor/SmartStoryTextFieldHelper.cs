@@ -12,12 +12,9 @@ namespace FTM.Shared.Controls.FullTextEditor
     using FTM.Data.DB;
     using FTM.Data.InternalServices;
     using FTM.Data.NextDB;
-    using FTM.Shared.Controls.Interfaces;
     using FTM.Shared.Controls.SmartStory;
-    using FTM.Shared.DefaultUIControlExtensibility;
+    using TaldaTor.Shared.Data;
     using FTM.UI.Common;
-
-    using SharedFTMSecure;
 
     using Microsoft.Practices.ObjectBuilder;
 
@@ -1028,7 +1025,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                 InsertableDataItem item = new InsertableDataItem();
                 item.InitFromString(tf.Name);
 
-                if (item.ObjectId == factID.ToString() || item.ObjectType.Equals(typeof(IPerson)))
+                if (item.ObjectId == factID.ToString() || item.ObjectType == SmartStoryObjectType.PersonID)
                 {
                     if (item.ObjectType == SmartStoryObjectType.String || item.ObjectType == SmartStoryObjectType.Citation)
                     {

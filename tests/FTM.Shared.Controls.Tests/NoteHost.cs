@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FTM.Data;
 using FTM.Shared;
+using MyFamily.Shared;
+using MyFamily.Shared.Data;
 using MyFamily.Shared.Interfaces;
 using TaldaTor.Shared.Interfaces;
 
@@ -65,19 +68,48 @@ namespace FTM.Shared.Controls.Tests
         public override string ToString() => _name;
     }
 
-    internal class Person : Record, IPerson
+    internal class Person : Record, IPerson, IFactList
     {
-        public Person(string name) : base(name) { }
+        public readonly Dictionary<FactTypeID, IFact> Preferred = new Dictionary<FactTypeID, IFact>();
+
+        public Person(string name, string id = "P1") : base(name)
+        {
+            ID = id;
+        }
+
+        public PersonID ID { get; }
+        public Relationship Parents { get; set; }
+        public IFactList Facts => this;
+        public IFact GetPreferred(FactTypeID type) => Preferred.TryGetValue(type, out var fact) ? fact : null;
+        public IRelationship GetPreferredParents() => Parents;
+        public string ToString(string format, IFormatProvider provider) => format == "S" ? ToString().Split(' ').Last() : ToString();
     }
 
-    internal class Relationship : Record, IRelationship
+    internal class Child : IChild
     {
+        public IPerson Person { get; set; }
+    }
+
+    internal class Relationship : Record, IRelationship, IFactList
+    {
+        public readonly List<IChild> Children = new List<IChild>();
+
         public Relationship(string name) : base(name) { }
+
+        public IFact UnionType { get; set; }
+        public IFactList Facts => this;
+        public IFact GetPreferred(FactTypeID type) => type == FactTypeID.UnionType ? UnionType : null;
+        public IEnumerable<IChild> GetChildren(bool sortedByBirth) => Children;
     }
 
     internal class Citation : Record, ICitation
     {
-        public Citation(string name) : base(name) { }
+        public Citation(string name, int id = 0) : base(name)
+        {
+            ID = id;
+        }
+
+        public int ID { get; }
     }
 
     internal class Place : Record, IPlace
@@ -112,10 +144,16 @@ namespace FTM.Shared.Controls.Tests
     {
         public FactTypeInfo Info { get; set; }
         public string Label { get; set; }
+        public string SentenceFormat { get; set; } = "{owner} had a {label} on {date}.";
     }
 
-    internal class Fact : Record, IFact, IOwned
+    /// <summary>
+    /// A fact whose formats are templates: {label}, {date}, {place} and {owner} are filled in.
+    /// </summary>
+    internal class Fact : Record, IFact, IOwned, ICitationContainer, ICitationList
     {
+        public readonly List<ICitation> Cited = new List<ICitation>();
+
         public Fact(int id, string label, object owner, FactTypeInfo info = FactTypeInfo.None) : base(label + " in 1901")
         {
             ID = id;
@@ -126,11 +164,22 @@ namespace FTM.Shared.Controls.Tests
         public int ID { get; }
         public IFactType Type { get; }
         public object Owner { get; }
+        public FactDate Date { get; set; }
+        public string PlaceName { get; set; } = "";
+        public ICitationList Citations => this;
+        public IEnumerable<ICitation> GetAll() => Cited;
+
+        public string ToString(string format, IFormatProvider provider) => format
+            .Replace("{label}", Type.Label).Replace("{date}", Date?.ToString() ?? "").Replace("{place}", PlaceName).Replace("{owner}", Owner?.ToString());
     }
 
-    internal class DataService : IDataService, IFactCollection
+    internal class RecordCollection<TKey, T> : Dictionary<TKey, T>, IRecordCollection<TKey, T>
     {
-        public readonly List<Fact> FactList = new List<Fact>();
+        public T Get(TKey id) => TryGetValue(id, out var record) ? record : default(T);
+    }
+
+    internal class DataService : IDataService
+    {
         public readonly List<object> Removed = new List<object>();
 
         public readonly Dictionary<CategoryType, IList<string>> CategoryLists = new Dictionary<CategoryType, IList<string>>
@@ -140,9 +189,17 @@ namespace FTM.Shared.Controls.Tests
         };
 
         public bool IsReadOnly { get; set; }
-        public IFactCollection Facts => this;
         public bool Exists(object record) => !Removed.Contains(record);
-        public IFact Get(int id) => FactList.Find(f => f.ID == id);
+        public RecordCollection<FactID, IFact> FactList { get; } = new RecordCollection<FactID, IFact>();
+        public RecordCollection<PersonID, IPerson> PersonList { get; } = new RecordCollection<PersonID, IPerson>();
+        public RecordCollection<int, IRelationship> RelationshipList { get; } = new RecordCollection<int, IRelationship>();
+        public RecordCollection<string, ICitation> CitationList { get; } = new RecordCollection<string, ICitation>();
+        public RecordCollection<int, INote> NoteList { get; } = new RecordCollection<int, INote>();
+        public IRecordCollection<FactID, IFact> Facts => FactList;
+        public IRecordCollection<PersonID, IPerson> People => PersonList;
+        public IRecordCollection<int, IRelationship> Relationships => RelationshipList;
+        public IRecordCollection<string, ICitation> Citations => CitationList;
+        public IRecordCollection<int, INote> Notes => NoteList;
         public IList<string> GetCategories(CategoryType type) => CategoryLists[type];
 
         public int? GetCategoryId(CategoryType type, string name)

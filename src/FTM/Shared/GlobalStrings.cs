@@ -87,5 +87,7 @@ namespace FTM.Shared
 		public static string CategoryLocationCaption => ResourceManager.GetString(nameof(CategoryLocationCaption), Culture);
 
 		public static string NewWatermark => ResourceManager.GetString(nameof(NewWatermark), Culture);
+
+		public static string Citations => ResourceManager.GetString(nameof(Citations), Culture);
 	}
 }

@@ -1,15 +1,22 @@
 using System;
+using MyFamily.Shared;
 
 namespace FTM.Shared
 {
 	/// <summary>
-	/// A fact (event or attribute) of a person or relationship.
+	/// A fact (event or attribute) of a person or relationship; formatted by the host's fact
+	/// formats.
 	/// </summary>
-	public interface IFact
+	public interface IFact : IFormattable
 	{
 		int ID { get; }
 
 		IFactType Type { get; }
+
+		/// <summary>
+		/// The fact's date, or null.
+		/// </summary>
+		FactDate Date { get; }
 	}
 
 	/// <summary>
@@ -20,6 +27,11 @@ namespace FTM.Shared
 		FactTypeInfo Info { get; }
 
 		string Label { get; }
+
+		/// <summary>
+		/// The format that writes a fact of this type as a sentence.
+		/// </summary>
+		string SentenceFormat { get; }
 	}
 
 	[Flags]

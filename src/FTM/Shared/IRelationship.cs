@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace FTM.Shared
 {
 	/// <summary>
@@ -5,5 +7,11 @@ namespace FTM.Shared
 	/// </summary>
 	public interface IRelationship
 	{
+		IFactList Facts { get; }
+
+		/// <summary>
+		/// The couple's children; sorted by birth when asked.
+		/// </summary>
+		IEnumerable<IChild> GetChildren(bool sortedByBirth);
 	}
 }

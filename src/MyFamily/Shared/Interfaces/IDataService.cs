@@ -13,7 +13,15 @@ namespace MyFamily.Shared.Interfaces
 		/// </summary>
 		bool IsReadOnly { get; }
 
-		IFactCollection Facts { get; }
+		IRecordCollection<FactID, IFact> Facts { get; }
+
+		IRecordCollection<PersonID, IPerson> People { get; }
+
+		IRecordCollection<int, IRelationship> Relationships { get; }
+
+		IRecordCollection<string, ICitation> Citations { get; }
+
+		IRecordCollection<int, FTM.Data.INote> Notes { get; }
 
 		/// <summary>
 		/// Whether the record is still part of the tree.
@@ -41,10 +49,13 @@ namespace MyFamily.Shared.Interfaces
 	}
 
 	/// <summary>
-	/// The facts of the tree.
+	/// Records of one kind in the tree, by id.
 	/// </summary>
-	public interface IFactCollection
+	public interface IRecordCollection<TKey, T>
 	{
-		IFact Get(int id);
+		/// <summary>
+		/// The record with the id, or null.
+		/// </summary>
+		T Get(TKey id);
 	}
 }

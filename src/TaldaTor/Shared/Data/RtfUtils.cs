@@ -1,3 +1,5 @@
+using System.Windows.Forms;
+
 namespace TaldaTor.Shared.Data
 {
 	public static class RtfUtils
@@ -8,6 +10,21 @@ namespace TaldaTor.Shared.Data
 		public static bool StringIsRtf(string text)
 		{
 			return text != null && text.TrimStart().StartsWith(@"{\rtf");
+		}
+
+		/// <summary>
+		/// The text of an RTF document; other text comes back as it is.
+		/// </summary>
+		public static string RtfToText(string text)
+		{
+			if (!StringIsRtf(text))
+			{
+				return text ?? "";
+			}
+			using (var box = new RichTextBox { Rtf = text })
+			{
+				return box.Text;
+			}
 		}
 	}
 }
