@@ -188,8 +188,6 @@ namespace TXTextControl
 		private int _length;
 		private int? _fontSize;
 		private string _fontName;
-		private bool? _bold;
-		private bool? _italic;
 
 		public Selection(int start, int length)
 		{
@@ -256,17 +254,9 @@ namespace TXTextControl
 			set { _fontName = value; }
 		}
 
-		public bool Bold
-		{
-			get { return _bold ?? false; }
-			set { _bold = value; }
-		}
+		public bool Bold { get; set; }
 
-		public bool Italic
-		{
-			get { return _italic ?? false; }
-			set { _italic = value; }
-		}
+		public bool Italic { get; set; }
 
 		public Color ForeColor { get; set; } = Color.Black;
 

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace MyFamily.Shared
 {
 	/// <summary>
-	/// A calendar day, also counted as its serial (Julian) day number.
+	/// A calendar day.
 	/// </summary>
 	public struct SDNDate
 	{
@@ -14,11 +14,6 @@ namespace MyFamily.Shared
 		}
 
 		public DateTime Date { get; }
-
-		/// <summary>
-		/// The day's Julian day number: 1 January 1 (Gregorian) is day 1721426.
-		/// </summary>
-		public int DayNumber => (int)(Date - DateTime.MinValue).TotalDays + 1721426;
 	}
 
 	/// <summary>
