@@ -78,6 +78,15 @@ namespace FTM.Shared.Controls.Tests
         }
 
         /// <summary>
+        /// Sends a key down to the control's window procedure, then its key up.
+        /// </summary>
+        private static void PressKey(Control focused, Keys key)
+        {
+            CallProtected(focused, "WndProc", Message.Create(focused.Handle, 0x100, (IntPtr)key, IntPtr.Zero));
+            CallProtected(focused, "OnKeyUp", new KeyEventArgs(key));
+        }
+
+        /// <summary>
         /// Acts on each modal form that matches once it is open.
         /// </summary>
         private static System.Windows.Forms.Timer WhenOpen(Func<Form, bool> match, Action<Form> act)
@@ -111,10 +120,15 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Equal("Baker by trade.", window.Box.Text);
                 Assert.True(window.Box.Visible);
 
+                // A selection left in the box goes with the note it was made in.
+                window.Box.Select(6, 8);
                 window.Tool("tsbResearchNote").PerformClick();
                 Assert.Equal("Born in Kent.", window.Box.Text.TrimEnd('\n'));
                 Assert.Equal(NoteType.Research, window.Editor.CurrentNoteType);
                 Assert.Equal(new[] { "changing General", "changed Research" }, changes);
+                window.Box.Select(0, 4);
+                window.Editor.DisplayNote(new Person("Cy Brown").WithNote(NoteType.General, "Miner."), NoteType.General);
+                Assert.Equal("Miner.", window.Box.Text);
 
                 window.Editor.DisplayNote(new Person("Bob Jones"), NoteType.General);
                 Assert.False(window.Box.Visible);
@@ -185,7 +199,9 @@ namespace FTM.Shared.Controls.Tests
                 window.Tool("tsbPersonNote").PerformClick();
                 Assert.Contains("census", person.Notes.Find(NoteType.Research).Text);
 
-                window.Box.Clear();
+                window.Box.Select(0, window.Box.TextLength);
+                PressKey(window.Box, Keys.Delete);
+                Assert.Equal("", window.Box.Text);
                 window.Editor.Save();
                 Assert.Null(person.Notes.Find(NoteType.General));
                 Assert.Equal(new[] { "created General", "updated General", "updated General", "created Research", "deleted General" }, window.Events);
@@ -262,7 +278,7 @@ namespace FTM.Shared.Controls.Tests
         [Fact]
         public void Formatting_StylesKeepMixedFonts_WithSymbolsZoomBulletsAndUndo()
         {
-            var person = new Person("Ann Smith").WithNote(NoteType.General, Rtf);
+            var person = new Person("Ann Smith").WithNote(NoteType.General, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs20 Born in Kent.\par}");
             using (var window = new EditorWindow(NoteOwner.Person))
             {
                 window.Editor.DisplayNote(person, NoteType.General);
@@ -284,6 +300,7 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Equal(FontStyle.Bold | FontStyle.Italic, box.SelectionFont.Style);
                 Assert.Equal(10, box.SelectionFont.Size);
                 Assert.Contains(@"\b", person.Notes.Find(NoteType.General).Text);
+                Assert.Contains(@"\i", person.Notes.Find(NoteType.General).Text);
 
                 box.Select(0, 4);
                 CallProtected(box, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
@@ -306,12 +323,15 @@ namespace FTM.Shared.Controls.Tests
                 using (WhenOpen(f => f is SymbolsDialog2, f =>
                 {
                     ((Button)f.Controls.Find("symbol233", true).Single()).PerformClick();
+                    ((Button)f.Controls.Find("symbol8364", true).Single()).PerformClick();
                     f.Close();
                 }))
                 {
                     window.Tool("tsbSymbols").PerformClick();
                 }
-                Assert.EndsWith("\u00e9", box.Text.TrimEnd('\n'));
+                window.Editor.Save();
+                window.Editor.DisplayNote(person, NoteType.General);
+                Assert.EndsWith("\u00e9\u20ac", box.Text.TrimEnd('\n'));
 
                 var zoom = (TrackBar)window.Find("tbarZoomFactor");
                 try
@@ -401,11 +421,21 @@ namespace FTM.Shared.Controls.Tests
                 {
                     window.Editor.DisplayNote(c.Record, c.Type);
                     window.Box.Focus();
-                    Clipboard.SetText("kept");
+                    // The first note prints from an empty clipboard, the others from one that
+                    // holds text.
+                    bool keep = c.Title != cases[0].Title;
+                    if (keep)
+                    {
+                        Clipboard.SetText("kept");
+                    }
+                    else
+                    {
+                        Clipboard.Clear();
+                    }
 
                     window.Tool("tsbPrint").PerformClick();
 
-                    Assert.Equal("kept", Clipboard.GetText());
+                    Assert.Equal(keep ? "kept" : "", Clipboard.GetText());
                 }
                 string printed = File.ReadAllText(file);
                 Assert.Contains(c.Title, printed);

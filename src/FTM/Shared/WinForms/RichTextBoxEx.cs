@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using TaldaTor.Shared.Data;
 
@@ -51,15 +53,19 @@ namespace FTM.Shared.WinForms
 		/// </summary>
 		public string FTMClipboardFormatName { get; set; }
 
+		private static readonly bool OnMono = Type.GetType("Mono.Runtime") != null;
+
 		private bool _textChangedRaised;
 
 		/// <summary>
 		/// The text as RTF. As on Windows, setting text that is not RTF throws ArgumentException and
-		/// setting RTF raises TextChanged; Mono's control does neither by itself.
+		/// setting RTF raises TextChanged; Mono's control does neither by itself. Mono also writes a
+		/// character above U+00FF as \' and its hex code, which reads back as other characters, so
+		/// such a character is written as \uN? instead.
 		/// </summary>
 		public new string Rtf
 		{
-			get { return base.Rtf; }
+			get { return OnMono ? EscapeWideCharacters(base.Rtf, Text) : base.Rtf; }
 			set
 			{
 				if (!string.IsNullOrEmpty(value) && !RtfUtils.StringIsRtf(value))
@@ -68,16 +74,68 @@ namespace FTM.Shared.WinForms
 				}
 				_textChangedRaised = false;
 				base.Rtf = value;
-				if (!_textChangedRaised)
+				RaiseTextChangedIfMissed();
+			}
+		}
+
+		/// <summary>
+		/// Mono writes each character from U+0080 up, in the order of the text, as \' and its hex
+		/// code; the hex code alone cannot tell "\'F812" (ø then "12") from one character, so the
+		/// text's own characters say which escape stands for which.
+		/// </summary>
+		private static string EscapeWideCharacters(string rtf, string text)
+		{
+			var escaped = text.Where(c => c >= 0x80).ToList();
+			if (!escaped.Any(c => c > 0xFF))
+			{
+				return rtf;
+			}
+			var result = new StringBuilder(rtf.Length);
+			int next = 0;
+			for (int i = 0; i < rtf.Length; i++)
+			{
+				if (rtf[i] == '\\' && i + 1 < rtf.Length && rtf[i + 1] == '\'' && next < escaped.Count)
 				{
-					OnTextChanged(EventArgs.Empty);
+					char c = escaped[next++];
+					string hex = ((int)c).ToString("X");
+					if (c > 0xFF && string.CompareOrdinal(rtf, i + 2, hex, 0, hex.Length) == 0)
+					{
+						result.Append("\\u").Append((short)c).Append('?');
+						i += 1 + hex.Length;
+						continue;
+					}
 				}
+				else if (rtf[i] == '\\' && i + 1 < rtf.Length)
+				{
+					result.Append(rtf[i++]);
+				}
+				result.Append(rtf[i]);
+			}
+			return result.ToString();
+		}
+
+		/// <summary>
+		/// Raises TextChanged after a change, unless the control raised it since _textChangedRaised
+		/// was cleared: Windows raises it for a new RTF and for a change of the selected text's
+		/// formatting, Mono for neither.
+		/// </summary>
+		private void RaiseTextChangedIfMissed()
+		{
+			if (!_textChangedRaised)
+			{
+				OnTextChanged(EventArgs.Empty);
 			}
 		}
 
 		protected override void OnTextChanged(EventArgs e)
 		{
 			_textChangedRaised = true;
+			// Mono keeps the length of the last Select while the text changes under it, and its
+			// SelectionFont and SelectionColor then throw; setting the length anew renews it.
+			if (SelectionLength == 0)
+			{
+				SelectionLength = 0;
+			}
 			base.OnTextChanged(e);
 		}
 
@@ -108,6 +166,7 @@ namespace FTM.Shared.WinForms
 					runs.Add((i, 1, font));
 				}
 			}
+			_textChangedRaised = false;
 			foreach (var run in runs)
 			{
 				FontStyle style = Apply(Apply(Apply(Apply(run.Font.Style, FontStyle.Bold, bold), FontStyle.Italic, italic),
@@ -122,6 +181,10 @@ namespace FTM.Shared.WinForms
 				}
 			}
 			Select(start, length);
+			if (length > 0)
+			{
+				RaiseTextChangedIfMissed();
+			}
 		}
 
 		private static FontStyle Apply(FontStyle style, FontStyle flag, bool? on)
@@ -135,7 +198,12 @@ namespace FTM.Shared.WinForms
 
 		public void SetSelectionTextColor(Color color)
 		{
+			_textChangedRaised = false;
 			SelectionColor = color;
+			if (SelectionLength > 0)
+			{
+				RaiseTextChangedIfMissed();
+			}
 		}
 
 		/// <summary>

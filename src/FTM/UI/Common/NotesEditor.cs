@@ -36,7 +36,7 @@ namespace FTM.UI.Common
         static Spelling spelling;
         static WordDictionary wordDictionary;
 
-        RichTextBox _hiddenRTB;
+        RichTextBoxEx _hiddenRTB;
         List<NoteItem> _notesList;
         NoteItem _activeNoteItem;
         Font _origFont;
@@ -167,7 +167,7 @@ namespace FTM.UI.Common
             lblNoNotes.Text = "";
             lblNoNotes.Visible = false;
 
-            _hiddenRTB = new RichTextBox();
+            _hiddenRTB = new RichTextBoxEx();
             _hiddenRTB.BulletIndent = this.rtb.BulletIndent;
             _hiddenRTB.WordWrap = false;
             _hiddenRTB.Visible = false;
@@ -1925,7 +1925,10 @@ namespace FTM.UI.Common
             fontSizeLabel = fontSizeLabel * 2; 
             rtfForPrinting = rtfForPrinting.Replace("\\fs17", "\\fs" + Convert.ToInt32(fontSizeLabel).ToString());
             rtfForPrinting = rtfForPrinting.Replace("\\fs20", "\\fs" + Convert.ToInt32(fontSizeLabel).ToString());
-            Clipboard.SetDataObject(tmp);
+            if (tmp != null)
+                Clipboard.SetDataObject(tmp);
+            else
+                Clipboard.Clear();
 
             TextControl tx = new TextControl();
             tx.CreateControl();
