@@ -39,7 +39,7 @@ namespace FTM.Shared.Controls
 		private string FitPath(Graphics g, string path)
 		{
 			int width = ClientSize.Width;
-			for (int cut = 0; cut < path.Length; cut++)
+			for (int cut = 0; cut <= path.Length; cut++)
 			{
 				int left = (path.Length - cut) / 2;
 				string shown = cut == 0 ? path : path.Substring(0, left) + Ellipsis + path.Substring(left + cut);

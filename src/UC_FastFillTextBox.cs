@@ -22,6 +22,7 @@ namespace FTM.Shared.Controls {
     bool _suggestionDisplayed;
 
     FastFillInfo _info;
+    FastFillInfo _raisedInfo;
     IContainer components = null;
 
     public event EventHandler<EventArgs<FastFillInfo>> ReadyForFastFill;
@@ -87,10 +88,10 @@ namespace FTM.Shared.Controls {
     public void ResetText(String text) {
       if (text != null && text.Length > 0) {
         this.Text = text;
-        RecalcReadyForFill();
       } else {
         this.Text = String.Empty;
       }
+      RecalcReadyForFill();
     }
 
     /// <summary>
@@ -228,9 +229,11 @@ namespace FTM.Shared.Controls {
       if (_eventRefired) {
         _eventRefired = false;
       } else {
-        // The event is raised once per keystroke; _info stays pending until the next key down, so a
-        // Return can accept the suggestion. Base OnKeyUp is skipped in that case.
-        if (_info != null && ReadyForFastFill != null) {
+        // The event is raised once per accepted character, on the first key up after it; _info stays
+        // pending until the next key down, so a Return can accept the suggestion. Base OnKeyUp is
+        // skipped in that case.
+        if (_info != null && _info != _raisedInfo && ReadyForFastFill != null) {
+          _raisedInfo = _info;
           ReadyForFastFill(this, new EventArgs<FastFillInfo>(_info));
         } else {
           base.OnKeyUp(e);

@@ -339,7 +339,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                 TextField activeTextField = textControl.TextFields.GetItem();
                 if (activeTextField != null)
                 {
-                    textControl.InputPosition = new InputPosition(activeTextField.Start + activeTextField.Length, TextFieldPosition.OutsideTextField);
+                    textControl.InputPosition = new InputPosition(activeTextField.Start + activeTextField.Length - 1, TextFieldPosition.OutsideTextField);
                 }
 
                 textControl.Selection.Text = s;
@@ -992,7 +992,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                 }
                 else
                 {
-                    item.Location = textField.Text.Length - item.Length - 1;
+                    item.Location = textField.Text.Length - item.Length;
                 }
 
                 textField.Name = item.ToString();

@@ -101,7 +101,7 @@ namespace FTM.Shared.Controls.SmartStory
 				Pair("type", ObjectType.ToString()),
 				Pair("id", ObjectId),
 				Pair("format", FormatString),
-				Pair("provider", FormatProvider?.GetType().FullName),
+				Pair("provider", FormatProvider?.GetType().AssemblyQualifiedName),
 				Pair("citations", citationIDs == null ? null : string.Join(",", citationIDs)),
 				Pair("weather", UseHistoricalWeather ? "1" : "0"),
 				Pair("hash", FactHash),
@@ -123,8 +123,7 @@ namespace FTM.Shared.Controls.SmartStory
 			ObjectId = Get(values, "id");
 			FormatString = Get(values, "format");
 			string provider = Get(values, "provider");
-			FormatProvider = provider == null ? null : (IFormatProvider)Activator.CreateInstance(
-				typeof(InsertableDataItem).Assembly.GetType(provider) ?? Type.GetType(provider, true));
+			FormatProvider = provider == null ? null : (IFormatProvider)Activator.CreateInstance(Type.GetType(provider, true));
 			string citations = Get(values, "citations");
 			citationIDs = citations == null ? null : citations.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			UseHistoricalWeather = Get(values, "weather") == "1";

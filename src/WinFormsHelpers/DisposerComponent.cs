@@ -19,8 +19,9 @@ namespace FTM.Shared.Controls.WinFormsHelpers
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            // Runs after the base disposal and receives the same disposing flag.
-            _onDispose(disposing);
+            // Runs after the base disposal and receives the same disposing flag. A component whose
+            // constructor threw has no callback when it is finalized.
+            _onDispose?.Invoke(disposing);
         }
     }
 }

@@ -176,6 +176,16 @@ namespace FTM.Shared.Controls.Tests
             }
             Assert.Equal(new[] { "Kent", "York" }, data.CategoryLists[CategoryType.Location]);
             Assert.Equal(new[] { "Kent", "York" }, tasks[0].Categories);
+
+            // The picker, for a task not yet made, writes only the list change.
+            data = Tree(CategoryType.Location, "Kent");
+            controller = new Controller(data, CategoryType.Location, "SelectedCategories", new List<string>());
+            controller.Run();
+            var pickerNode = controller.Model.LoadAllNodes().Single();
+            pickerNode.Categories.Add(new CategoryModel(1, "York", true));
+            controller.Model.ApplyChanged(new[] { pickerNode });
+            controller.ApplyToDatabase();
+            Assert.Equal(new[] { "Kent", "York" }, data.CategoryLists[CategoryType.Location]);
         }
 
         [Fact]

@@ -24,6 +24,12 @@ namespace FTM.Shared.Controls.Tests
 
             public void Press(Keys key, char? character = null)
             {
+                Down(key, character);
+                Up(key);
+            }
+
+            public void Down(Keys key, char? character = null)
+            {
                 var down = Message.Create(Handle, 0x100, (IntPtr)key, IntPtr.Zero);
                 if (PreProcessControlMessage(ref down) != PreProcessControlState.MessageProcessed)
                 {
@@ -34,6 +40,10 @@ namespace FTM.Shared.Controls.Tests
                     var press = Message.Create(Handle, 0x102, (IntPtr)character.Value, IntPtr.Zero);
                     WndProc(ref press);
                 }
+            }
+
+            public void Up(Keys key)
+            {
                 var up = Message.Create(Handle, 0x101, (IntPtr)key, IntPtr.Zero);
                 WndProc(ref up);
             }
@@ -72,6 +82,20 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Equal("Smi", info.FillPart);
                 Assert.Equal("Ann Smi", info.Text);
                 Assert.Equal("Ann Smith", info.CreateFillSuggestion("Smith"));
+
+                // Neither the Shift key's own key up nor a second key up of overlapping keystrokes
+                // raises the fill again.
+                box.Raised.Clear();
+                box.Type(" ");
+                box.Down(Keys.ShiftKey);
+                box.Press(Keys.J, 'J');
+                box.Up(Keys.ShiftKey);
+                Assert.Equal("J", Assert.Single(box.Raised).FillPart);
+                box.Down(Keys.O, 'o');
+                box.Down(Keys.N, 'n');
+                box.Up(Keys.O);
+                box.Up(Keys.N);
+                Assert.Single(box.Raised, i => i.FillPart == "Jon");
             }
         }
 
@@ -85,6 +109,13 @@ namespace FTM.Shared.Controls.Tests
                 box.Type(" ");
                 Assert.Empty(box.Raised);
                 box.Press(Keys.Oemcomma, ',');
+                Assert.Empty(box.Raised);
+
+                // An emptied box starts afresh: nothing until a space begins a word.
+                box.Type("smi");
+                box.ResetText("");
+                box.Raised.Clear();
+                box.Type("zoe");
                 Assert.Empty(box.Raised);
 
                 box.FastFillMode = FastFillMode.NumberOfLetters;

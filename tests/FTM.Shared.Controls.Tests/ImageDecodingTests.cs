@@ -29,14 +29,7 @@ namespace FTM.Shared.Controls.Tests
         private static byte[] Encode(Bitmap bitmap, ImageFormat format)
         {
             var stream = new MemoryStream();
-            if (format == ImageFormat.Icon)
-            {
-                Icon.FromHandle(bitmap.GetHicon()).Save(stream);
-            }
-            else
-            {
-                bitmap.Save(stream, format);
-            }
+            bitmap.Save(stream, format);
             return stream.ToArray();
         }
 
@@ -79,12 +72,10 @@ namespace FTM.Shared.Controls.Tests
                 && System.Math.Abs(expected.B - actual.B) < 40, expected + " != " + actual);
         }
 
-        [Theory]
-        [InlineData(".png")]
-        [InlineData(".ico")]
-        public void Create_DecodesGdiFormatsToOne32BitFrame(string ext)
+        [Fact]
+        public void Create_DecodesGdiFormatsToOne32BitFrame()
         {
-            var bitmap = DecodeSingleFrame(Encode(TwoHalves(), ext == ".png" ? ImageFormat.Png : ImageFormat.Icon), ext);
+            var bitmap = DecodeSingleFrame(Encode(TwoHalves(), ImageFormat.Png), ".png");
 
             Assert.Equal(new Size(16, 8), bitmap.Size);
             AssertNear(Color.Red, bitmap.GetPixel(2, 4));

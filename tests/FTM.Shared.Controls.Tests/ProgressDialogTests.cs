@@ -147,14 +147,13 @@ namespace FTM.Shared.Controls.Tests
         public void UpdateTextTimer_AppliesOnlyTheLatestTextPerName()
         {
             ProgressDialog dlg = null;
-            string shown = null;
+            string before = null, shown = null;
             var thread = new Thread(() =>
             {
                 dlg.InitEvent.WaitOne();
                 dlg.SetText("file", "a.txt");
                 dlg.SetText("file", "b.txt");
-                OnUi(dlg, () => shown = dlg.Controls["file"].Text);
-                Assert.Equal("", shown);
+                OnUi(dlg, () => before = dlg.Controls["file"].Text);
                 Thread.Sleep(300);
                 OnUi(dlg, () =>
                 {
@@ -168,7 +167,25 @@ namespace FTM.Shared.Controls.Tests
                 dlg.StartUpdateTextTimer();
                 dlg.ShowDialog();
             }
+            Assert.Equal("", before);
             Assert.Equal("b.txt", shown);
+        }
+
+        private static int InkPixels(Control label)
+        {
+            using (var bitmap = new Bitmap(label.Width, label.Height))
+            {
+                label.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                int ink = 0;
+                for (int x = 0; x < bitmap.Width; x++)
+                {
+                    for (int y = 0; y < bitmap.Height; y++)
+                    {
+                        ink += bitmap.GetPixel(x, y).ToArgb() == label.BackColor.ToArgb() ? 0 : 1;
+                    }
+                }
+                return ink;
+            }
         }
 
         [Fact]
@@ -183,6 +200,9 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Equal(new Point(90, 16), path.Location);
                 Assert.Equal("Path:", dlg.Controls["pathLabel"].Text);
                 Assert.Equal(new Point(13, 16), dlg.Controls["pathLabel"].Location);
+                Assert.NotEqual(0, InkPixels(path));
+                path.Text = "";
+                Assert.Equal(0, InkPixels(path));
 
                 var plain = dlg.Controls["plain"];
                 Assert.IsNotType<PathLabel>(plain);

@@ -14,6 +14,14 @@ namespace FTM.Shared.Controls.Tests
     {
         private const string BirthFormat = "{owner} was born in {place}.";
 
+        /// <summary>
+        /// A format provider of the host's own.
+        /// </summary>
+        private sealed class HostFormat : IFormatProvider
+        {
+            public object GetFormat(Type formatType) => null;
+        }
+
         private readonly SmartStoryTextFieldHelper _helper = new SmartStoryTextFieldHelper();
         private readonly TextControl _story = new TextControl();
         private readonly DataService _data = new DataService();
@@ -96,6 +104,11 @@ namespace FTM.Shared.Controls.Tests
             Assert.False(IsSuperscript("1,2", " "));
             Assert.Equal(-1, _story.TextFields.Last().ID);
             Assert.EndsWith(_story.TextFields.Last().Text, _story.Text);
+
+            // A string dropped inside a field goes right after it.
+            _story.InputPosition = new InputPosition(_story.TextFields.First().Start + 2);
+            Insert(" (b. 1901)");
+            Assert.StartsWith("Story: John Smith was born in Leeds.1,2 (b. 1901) John Smith died.", _story.Text);
         }
 
         [Fact]
@@ -200,13 +213,13 @@ namespace FTM.Shared.Controls.Tests
         {
             var item = new InsertableDataItem
             {
-                ObjectType = SmartStoryObjectType.Fact, ObjectId = "2", FormatString = @"a;b=c\d", FormatProvider = new PersonFormatUtilities.CustomFactSentenceFormatInfo(),
+                ObjectType = SmartStoryObjectType.Fact, ObjectId = "2", FormatString = @"a;b=c\d", FormatProvider = new HostFormat(),
                 citationIDs = new string[0], UseHistoricalWeather = true, FactHash = "", UseMacintoshHash = true, Location = 3, Length = 4,
             };
             var copy = new InsertableDataItem();
             copy.InitFromString(item.ToString());
             Assert.Equal(item.ToString(), copy.ToString());
-            Assert.True(copy.FormatProvider is PersonFormatUtilities.CustomFactSentenceFormatInfo && copy.citationIDs.Length == 0 && copy.FactHash == "");
+            Assert.True(copy.FormatProvider is HostFormat && copy.citationIDs.Length == 0 && copy.FactHash == "");
 
             var plain = new InsertableDataItem();
             plain.InitFromString(Item(SmartStoryObjectType.Age, "2:4", null).ToString());
@@ -222,7 +235,7 @@ namespace FTM.Shared.Controls.Tests
             FactID fromText = "12", fromNumber = 12, notANumber = "twelve";
             Assert.True(fromText == fromNumber && fromText.GetHashCode() == fromNumber.GetHashCode());
             Assert.Equal("12", fromText.ToString());
-            Assert.False(notANumber.IsValid || notANumber == (FactID)0);
+            Assert.False(notANumber == (FactID)0);
             Assert.True((PersonID)"P1" == new PersonID("P1") && (PersonID)"P1" != "P2");
         }
     }

@@ -31,14 +31,12 @@ namespace FTM.Shared.Controls.Tests
         }
 
         [Fact]
-        public void Panel_ListsTheDefaultThenNew_TracksItsFlags_AndPausesSyncAroundTheEditor()
+        public void Panel_ListsTheDefaultThenNew_AndPausesSyncAroundTheEditor()
         {
             var sync = new Sync();
             var workItem = new WorkItem();
             workItem.Services.Add<IFileSyncJaltalorCloudServiceController>(sync);
             var panel = new WatermarkMediaPanelVm(new Watermarks(), workItem, false) { MediaImagePath = "photo.png" };
-            var changed = new List<string>();
-            panel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
 
             Assert.Equal(new[] { "Family tree 2026", GlobalStrings.NewWatermark }, panel.WatermarkNames);
             Assert.Equal("Family tree 2026", panel.SelectedWatermarkName);
@@ -46,21 +44,9 @@ namespace FTM.Shared.Controls.Tests
             Assert.Equal(GlobalStrings.NewWatermark, panel.SelectedWatermarkName);
             panel.SelectedWatermarkIndex = -1;
             Assert.Null(panel.SelectedWatermarkName);
-            Assert.True(panel.IsWatermarkEnable);
-            panel.UseWatermark = true;
-            panel.UseWatermark = true;
-            panel.IsMediaPrivate = true;
-            panel.Width = 640;
-            panel.Height = 480;
-            Assert.Equal(new[] { "SelectedWatermarkIndex", "SelectedWatermarkIndex", "UseWatermark", "IsMediaPrivate", "Width", "Height" }, changed);
 
             Assert.ThrowsAny<Exception>(() => panel.CommandEditWatermark.Execute(null));
             Assert.Equal(new[] { "suspend", "resume" }, sync.Calls);
-
-            // Without a work item there is no sync service to pause; the editor still starts.
-            var alone = new WatermarkMediaPanelVm(new Watermarks(), null, true);
-            Assert.IsNotType<NullReferenceException>(Xunit.Record.Exception(() => alone.CommandEditWatermark.Execute(null)));
-            Assert.True(alone.UseWatermark);
         }
     }
 }

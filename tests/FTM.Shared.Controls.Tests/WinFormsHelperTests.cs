@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using FTM.Shared.Controls;
 using FTM.Shared.Controls.WinForm;
@@ -72,6 +75,15 @@ namespace FTM.Shared.Controls.Tests
             container.Dispose();
 
             Assert.True(disposing);
+
+            // Without a callback only the constructor throws. The half-built component, whose
+            // callback is unset, is still finalized, and that must not throw too, which would end
+            // the program; the test host ignores a finalizer's exception, so its finalizer is run
+            // here.
+            Assert.Throws<ArgumentNullException>(() => new DisposerComponent(null));
+            var halfBuilt = FormatterServices.GetUninitializedObject(typeof(DisposerComponent));
+            typeof(Component).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(halfBuilt, null);
+            GC.SuppressFinalize(halfBuilt);
         }
     }
 }

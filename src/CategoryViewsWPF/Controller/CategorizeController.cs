@@ -297,7 +297,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
                     break;
 
                 case CategoryType.Location:
-                    var task = SelectedTasks.FirstOrDefault();
+                    var task = SelectedTasks?.FirstOrDefault();
 
                     if (task is null)
                         return;

@@ -45,43 +45,31 @@ namespace FTM.Shared
 	}
 
 	/// <summary>
-	/// A command that runs an action with the command parameter, enabled while its condition holds.
-	/// CanExecuteChanged is raised only by RaiseCanExecuteChanged.
+	/// A command that runs an action with the command parameter; it is always enabled.
 	/// </summary>
 	public class RelayCommand<T> : ICommand
 	{
 		private readonly Action<T> _execute;
-		private readonly Predicate<T> _canExecute;
 
 		public RelayCommand(Action<T> execute)
-			: this(execute, null)
-		{
-		}
-
-		public RelayCommand(Action<T> execute, Predicate<T> canExecute)
 		{
 			_execute = execute ?? throw new ArgumentNullException(nameof(execute));
-			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		public event EventHandler CanExecuteChanged
+		{
+			add { }
+			remove { }
+		}
 
 		public bool CanExecute(object parameter)
 		{
-			return _canExecute == null || _canExecute((T)parameter);
+			return true;
 		}
 
 		public void Execute(object parameter)
 		{
-			if (CanExecute(parameter))
-			{
-				_execute((T)parameter);
-			}
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+			_execute((T)parameter);
 		}
 	}
 }

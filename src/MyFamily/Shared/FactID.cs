@@ -18,8 +18,6 @@ namespace MyFamily.Shared
 
 		public int Value { get; }
 
-		public bool IsValid => _isValid;
-
 		public static implicit operator FactID(int value) => new FactID(value);
 
 		public static implicit operator FactID(string value) => int.TryParse(value, out int number) ? new FactID(number) : default(FactID);

@@ -24,8 +24,6 @@ namespace FTM.Data.Commands.Category
 
 		public int? CategoryId { get; internal set; }
 
-		public bool IsDisposed { get; private set; }
-
 		public void UpdateCommand(int? categoryId)
 		{
 			CategoryId = categoryId;
@@ -33,7 +31,6 @@ namespace FTM.Data.Commands.Category
 
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 	}
 

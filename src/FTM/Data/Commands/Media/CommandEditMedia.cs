@@ -17,11 +17,8 @@ namespace FTM.Data.Commands.Media
 
 		public bool SaveCategories { get; internal set; }
 
-		public bool IsDisposed { get; private set; }
-
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 	}
 }

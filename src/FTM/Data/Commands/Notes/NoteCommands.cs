@@ -21,11 +21,8 @@ namespace FTM.Data.Commands.Notes
 
 		public IDataService DataService { get; internal set; }
 
-		public bool IsDisposed { get; private set; }
-
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 	}
 

@@ -13,11 +13,8 @@ namespace FTM.Data.Commands.Tasks
 
 		public IPerson Owner { get; internal set; }
 
-		public bool IsDisposed { get; private set; }
-
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 	}
 }

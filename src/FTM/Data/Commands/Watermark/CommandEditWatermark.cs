@@ -22,11 +22,8 @@ namespace FTM.Data.Commands.Watermark
 
 		public CommandOperationType Operation { get; }
 
-		public bool IsDisposed { get; private set; }
-
 		public void Dispose()
 		{
-			IsDisposed = true;
 		}
 	}
 }
