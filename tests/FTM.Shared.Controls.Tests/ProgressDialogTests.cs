@@ -57,7 +57,8 @@ namespace FTM.Shared.Controls.Tests
             using (dlg = new ProgressDialog("Task", false, 100, task, "pct|%||{0} percent"))
             {
                 Assert.Equal(DialogResult.OK, dlg.ShowDialog());
-                Assert.True(task.IsCompleted);
+                // The dialog may close before the task's last call returns.
+                Assert.True(task.Wait(5000));
                 Assert.Equal("10 percent", dlg.Controls["pct"].Text);
             }
         }
