@@ -2,8 +2,8 @@
 // that the Starter Edition (the restricted one) is installed. Only tests set it otherwise.
 namespace InstallerLib
 {
-	public static class RegistryManager
-	{
-		public static bool IsStarterEdition { get; internal set; } = true;
-	}
+    public static class RegistryManager
+    {
+        public static bool IsStarterEdition { get; internal set; } = true;
+    }
 }

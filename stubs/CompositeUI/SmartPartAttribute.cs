@@ -4,11 +4,11 @@ using System;
 
 namespace Microsoft.Practices.CompositeUI.SmartParts
 {
-	/// <summary>
-	/// Marks a view that a work item can show.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class SmartPartAttribute : Attribute
-	{
-	}
+    /// <summary>
+    /// Marks a view that a work item can show.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class SmartPartAttribute : Attribute
+    {
+    }
 }

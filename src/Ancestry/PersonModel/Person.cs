@@ -1,9 +1,9 @@
 namespace Ancestry.PersonModel
 {
-	/// <summary>
-	/// A person as the research services see it.
-	/// </summary>
-	public class Person
-	{
-	}
+    /// <summary>
+    /// A person as the research services see it.
+    /// </summary>
+    public class Person
+    {
+    }
 }

@@ -1,13 +1,13 @@
 namespace FTM.Shared.Controls.CategoryViewsWPF.TypesAndDTO
 {
-	/// <summary>
-	/// The kinds of change the categorize dialog makes.
-	/// </summary>
-	public enum ActionTypes
-	{
-		Add,
-		Delete,
-		Rename,
-		ChangedState,
-	}
+    /// <summary>
+    /// The kinds of change the categorize dialog makes.
+    /// </summary>
+    public enum ActionTypes
+    {
+        Add,
+        Delete,
+        Rename,
+        ChangedState,
+    }
 }

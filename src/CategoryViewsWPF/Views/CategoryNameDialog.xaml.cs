@@ -1,18 +1,18 @@
 namespace FTM.Shared.Controls.CategoryViewsWPF.Views
 {
-	/// <summary>
-	/// Asks for a category name, for Add and Rename.
-	/// </summary>
-	public partial class CategoryNameDialog
-	{
-		public CategoryNameDialog()
-		{
-			InitializeComponent();
-		}
+    /// <summary>
+    /// Asks for a category name, for Add and Rename.
+    /// </summary>
+    public partial class CategoryNameDialog
+    {
+        public CategoryNameDialog()
+        {
+            InitializeComponent();
+        }
 
-		public void SetDialogResult(bool? result)
-		{
-			DialogResult = result;
-		}
-	}
+        public void SetDialogResult(bool? result)
+        {
+            DialogResult = result;
+        }
+    }
 }

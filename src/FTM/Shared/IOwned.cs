@@ -1,10 +1,10 @@
 namespace FTM.Shared
 {
-	/// <summary>
-	/// A record that belongs to another record, such as a fact to its person.
-	/// </summary>
-	public interface IOwned
-	{
-		object Owner { get; }
-	}
+    /// <summary>
+    /// A record that belongs to another record, such as a fact to its person.
+    /// </summary>
+    public interface IOwned
+    {
+        object Owner { get; }
+    }
 }

@@ -1,9 +1,9 @@
 namespace FTM.Shared
 {
-	/// <summary>
-	/// A place of the host's family tree.
-	/// </summary>
-	public interface IPlace
-	{
-	}
+    /// <summary>
+    /// A place of the host's family tree.
+    /// </summary>
+    public interface IPlace
+    {
+    }
 }

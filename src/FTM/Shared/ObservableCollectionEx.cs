@@ -2,10 +2,10 @@ using System.Collections.ObjectModel;
 
 namespace FTM.Shared
 {
-	/// <summary>
-	/// The application's observable collection.
-	/// </summary>
-	public class ObservableCollectionEx<T> : ObservableCollection<T>
-	{
-	}
+    /// <summary>
+    /// The application's observable collection.
+    /// </summary>
+    public class ObservableCollectionEx<T> : ObservableCollection<T>
+    {
+    }
 }

@@ -6,11 +6,11 @@ using FTM.Shared;
 
 namespace FTM.Data.InternalServices
 {
-	public class FactServiceAgent
-	{
-		public IEnumerable<IFact> GetHistoricalFacts()
-		{
-			return Enumerable.Empty<IFact>();
-		}
-	}
+    public class FactServiceAgent
+    {
+        public IEnumerable<IFact> GetHistoricalFacts()
+        {
+            return Enumerable.Empty<IFact>();
+        }
+    }
 }

@@ -1,9 +1,9 @@
 namespace FTM.Services.ChooseSites
 {
-	/// <summary>
-	/// The credentials a research site asks for.
-	/// </summary>
-	public class LoginViewModel
-	{
-	}
+    /// <summary>
+    /// The credentials a research site asks for.
+    /// </summary>
+    public class LoginViewModel
+    {
+    }
 }

@@ -1,37 +1,37 @@
 namespace FTM.Services.FamilySearch
 {
-	// Requests, responses and options of the FamilySearch service; other parts of the application fill them.
+    // Requests, responses and options of the FamilySearch service; other parts of the application fill them.
 
-	public enum PersonView
-	{
-		Standard,
-	}
+    public enum PersonView
+    {
+        Standard,
+    }
 
-	public class GetPersonResponse
-	{
-	}
+    public class GetPersonResponse
+    {
+    }
 
-	public class ExportPersonResponse
-	{
-	}
+    public class ExportPersonResponse
+    {
+    }
 
-	public class FindPersonRequest
-	{
-	}
+    public class FindPersonRequest
+    {
+    }
 
-	public class FindPersonResponse
-	{
-	}
+    public class FindPersonResponse
+    {
+    }
 
-	public class CreatePersonRequest
-	{
-	}
+    public class CreatePersonRequest
+    {
+    }
 
-	public class CreatePersonResponse
-	{
-	}
+    public class CreatePersonResponse
+    {
+    }
 
-	public class GetCurrentUserResponse
-	{
-	}
+    public class GetCurrentUserResponse
+    {
+    }
 }

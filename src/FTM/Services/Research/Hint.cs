@@ -1,9 +1,9 @@
 namespace FTM.Services.Research
 {
-	/// <summary>
-	/// A research hint for a person.
-	/// </summary>
-	public class Hint
-	{
-	}
+    /// <summary>
+    /// A research hint for a person.
+    /// </summary>
+    public class Hint
+    {
+    }
 }

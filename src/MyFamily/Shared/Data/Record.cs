@@ -1,9 +1,9 @@
 namespace MyFamily.Shared.Data
 {
-	/// <summary>
-	/// A historical record found by a search.
-	/// </summary>
-	public class Record
-	{
-	}
+    /// <summary>
+    /// A historical record found by a search.
+    /// </summary>
+    public class Record
+    {
+    }
 }

@@ -1,9 +1,9 @@
 namespace MyFamily.Shared.DataContract
 {
-	/// <summary>
-	/// The family data that a person belongs to.
-	/// </summary>
-	public class Container
-	{
-	}
+    /// <summary>
+    /// The family data that a person belongs to.
+    /// </summary>
+    public class Container
+    {
+    }
 }

@@ -1,14 +1,14 @@
 namespace MyFamily.Shared.Interfaces
 {
-	/// <summary>
-	/// The user interface that a person search reports to.
-	/// </summary>
-	public interface ISearchUIInterface
-	{
-		void BeginSearch();
+    /// <summary>
+    /// The user interface that a person search reports to.
+    /// </summary>
+    public interface ISearchUIInterface
+    {
+        void BeginSearch();
 
-		void EndSearch();
+        void EndSearch();
 
-		void SearchResult(int index);
-	}
+        void SearchResult(int index);
+    }
 }

@@ -1,20 +1,20 @@
 namespace Sync.ATM3.JSON
 {
-	// Requests and responses of the record search service.
+    // Requests and responses of the record search service.
 
-	public class API3DocumentsRequest
-	{
-	}
+    public class API3DocumentsRequest
+    {
+    }
 
-	public class CategorySearchFormMetadataRequest
-	{
-	}
+    public class CategorySearchFormMetadataRequest
+    {
+    }
 
-	public class CategoryNamesResponse
-	{
-	}
+    public class CategoryNamesResponse
+    {
+    }
 
-	public class SearchFormMetadataResponse
-	{
-	}
+    public class SearchFormMetadataResponse
+    {
+    }
 }

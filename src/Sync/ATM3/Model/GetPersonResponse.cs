@@ -1,9 +1,9 @@
 namespace Sync.ATM3.Model
 {
-	/// <summary>
-	/// The person that a fetched record names.
-	/// </summary>
-	public class GetPersonResponse
-	{
-	}
+    /// <summary>
+    /// The person that a fetched record names.
+    /// </summary>
+    public class GetPersonResponse
+    {
+    }
 }

@@ -1,9 +1,9 @@
 namespace Sync.ATM3.FMP.Model
 {
-	/// <summary>
-	/// The result of a person search.
-	/// </summary>
-	public class FMPSearchResponse
-	{
-	}
+    /// <summary>
+    /// The result of a person search.
+    /// </summary>
+    public class FMPSearchResponse
+    {
+    }
 }
