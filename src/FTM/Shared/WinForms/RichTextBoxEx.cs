@@ -132,7 +132,7 @@ namespace FTM.Shared.WinForms
             _textChangedRaised = true;
             // Mono keeps the length of the last Select while the text changes under it, and its
             // SelectionFont and SelectionColor then throw; setting the length anew renews it.
-            if (SelectionLength == 0)
+            if (OnMono && SelectionLength == 0)
             {
                 SelectionLength = 0;
             }
