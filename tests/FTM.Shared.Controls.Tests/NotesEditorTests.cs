@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using FTM.Data;
@@ -205,6 +206,25 @@ namespace FTM.Shared.Controls.Tests
                 window.Editor.Save();
                 Assert.Null(person.Notes.Find(NoteType.General));
                 Assert.Equal(new[] { "created General", "updated General", "updated General", "created Research", "deleted General" }, window.Events);
+            }
+        }
+
+        [Fact]
+        public void CopyAndPaste_KeepSymbolsAboveLatin1_AndTheNoteStoresThem()
+        {
+            var person = new Person("Ann Smith").WithNote(NoteType.General, Rtf);
+            using (var window = new EditorWindow(NoteOwner.Person))
+            {
+                window.Editor.DisplayNote(person, NoteType.General);
+                window.Type("Paid 5\u20ac.");
+                var box = window.Box;
+                box.Select(box.Text.IndexOf("Paid"), 7);
+                PressCommandKey(box, Keys.Control | Keys.C);
+                box.Select(box.TextLength, 0);
+                PressCommandKey(box, Keys.Control | Keys.V);
+                window.Editor.Save();
+                window.Editor.DisplayNote(person, NoteType.General);
+                Assert.Equal(2, Regex.Matches(box.Text, "Paid 5\u20ac").Count);
             }
         }
 

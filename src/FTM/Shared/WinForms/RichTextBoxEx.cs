@@ -79,6 +79,16 @@ namespace FTM.Shared.WinForms
         }
 
         /// <summary>
+        /// The selection as RTF, with a character above U+00FF written as in Rtf, so that a copy
+        /// pastes back as the same text.
+        /// </summary>
+        public new string SelectedRtf
+        {
+            get { return OnMono ? EscapeWideCharacters(base.SelectedRtf, SelectedText) : base.SelectedRtf; }
+            set { base.SelectedRtf = value; }
+        }
+
+        /// <summary>
         /// Mono writes each character from U+0080 up, in the order of the text, as \' and its hex
         /// code; the hex code alone cannot tell "\'F812" (ø then "12") from one character, so the
         /// text's own characters say which escape stands for which.
