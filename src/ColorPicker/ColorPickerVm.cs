@@ -448,12 +448,12 @@ namespace FTM.Shared.Controls.ColorPicker
 
 			// Rows are filled bottom row first, so saturation rises towards the top; with size 190
 			// the top row gets 189/190.
-			for (double y = wbm.Height - 1; y >= 0; y--)
-				for (int x = 0; x < wbm.Width; x++)
+			for (double y = wbm.PixelHeight - 1; y >= 0; y--)
+				for (int x = 0; x < wbm.PixelWidth; x++)
 				{
 					// Hue depends on the column, saturation on the row, and lightness is always
 					// 0.5.
-					var rgbColor = ColorFormatConvertor.HsltoRgb(new ColorFormatConvertor.HslColor((int)(x * HueCoef), (double)(y / wbm.Width), 0.5));
+					var rgbColor = ColorFormatConvertor.HsltoRgb(new ColorFormatConvertor.HslColor((int)(x * HueCoef), (double)(y / wbm.PixelWidth), 0.5));
 					bits[i] = (byte)rgbColor.B;
 					bits[i + 1] = (byte)(rgbColor.G);
 					bits[i + 2] = (byte)(rgbColor.R);

@@ -50,6 +50,8 @@ namespace FTM.Shared.Controls.WPFAttachedProperties
 
         private static void AttachPasswordChanged(PasswordBox passwordBox)
         {
+            // Detached first, so the handler is attached once however often this runs.
+            passwordBox.PasswordChanged -= PasswordBox_PasswordChanged;
             passwordBox.PasswordChanged += PasswordBox_PasswordChanged;
         }
 
@@ -83,10 +85,11 @@ namespace FTM.Shared.Controls.WPFAttachedProperties
         private static void OnPasswordPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var passwordBox = (PasswordBox)d;
-            var secureString = (SecureString)e.NewValue;
+            var password = SecureStringHelper.DangerousSecureStringToString((SecureString)e.NewValue);
 
-            // A value that is already the box's own SecurePassword instance is not written back.
-            if (!ReferenceEquals(passwordBox.SecurePassword, secureString))
+            // A value that already holds the box's own text is not written back; SecurePassword
+            // returns a new copy on each call, so the text is compared, not the instance.
+            if (passwordBox.Password != password)
             {
                 // The handler is detached while Password is assigned so the assignment does not
                 // raise PasswordChanged and write the value back into this property.
@@ -94,15 +97,14 @@ namespace FTM.Shared.Controls.WPFAttachedProperties
 
                 try
                 {
-                    passwordBox.Password = SecureStringHelper.DangerousSecureStringToString(secureString);
+                    passwordBox.Password = password;
 
                     if (passwordBox.IsKeyboardFocused)
                         SetCaretPosToEnd(passwordBox);
                 }
                 finally
                 {
-                    // Reattached in finally so tracking resumes even if the conversion or the
-                    // assignment throws.
+                    // Reattached in finally so tracking resumes even if the assignment throws.
                     AttachPasswordChanged(passwordBox);
                 }
             }

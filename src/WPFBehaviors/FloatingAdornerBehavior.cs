@@ -71,7 +71,8 @@ namespace FTM.Shared.Controls.WPFBehaviors
 
         static void SetTarget(DependencyObject obj, UIElement value)
         {
-            obj.SetValue(TargetPropertyKey, value);
+            // With no Control there is nothing to point back from.
+            obj?.SetValue(TargetPropertyKey, value);
         }
 
         #endregion //Target DependencyProperty (attached, readonly)
@@ -95,6 +96,10 @@ namespace FTM.Shared.Controls.WPFBehaviors
         static void ControlPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var behavior = (FloatingAdornerBehavior)d;
+            // The old control no longer shows in the adorner, so it no longer points at the element.
+            if (e.OldValue is DependencyObject oldControl)
+                SetTarget(oldControl, null);
+
             if (behavior.AssociatedObject?.IsLoaded ?? false)
             {
                 behavior.UninstallAdorner();
@@ -177,11 +182,11 @@ namespace FTM.Shared.Controls.WPFBehaviors
 
         protected override void OnDetaching()
         {
-            // The adorner layer can be null when the element has none, and Remove would then
-            // throw.
+            // The adorner layer is null when the element has none, for example once it has left
+            // the visual tree; then there is no layer to remove the adorner from.
             var adornerLayer = AdornerLayer.GetAdornerLayer(AssociatedObject);
             if (_adorner != null)
-                adornerLayer.Remove(_adorner);
+                adornerLayer?.Remove(_adorner);
 
             UnsubscribeFromActionEvents();
 
@@ -215,6 +220,8 @@ namespace FTM.Shared.Controls.WPFBehaviors
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded fires again after each unload, so the adorner of the last load goes first.
+            UninstallAdorner();
             InstallAdorner();
         }
 

@@ -197,19 +197,21 @@ namespace FTM.Shared.Controls.WPFBehaviors
         #endregion //custom command for MouseWheelDown
 
         /// <summary>
-        /// The command runs before the routed event, then the requery makes CanExecute be checked
-        /// again, which can coerce IsEnabled.
+        /// The command runs, if it can execute, before the routed event, then the requery makes
+        /// CanExecute be checked again, which can coerce IsEnabled.
         /// </summary>
         protected virtual void OnMouseWheelUp()
         {
-            UpCommand?.Execute(null);
+            if (UpCommand?.CanExecute(null) ?? false)
+                UpCommand.Execute(null);
             AssociatedObject.RaiseEvent(new RoutedEventArgs(MouseWheelUpEvent, this));
             CommandManager.InvalidateRequerySuggested();
         }
 
         protected virtual void OnMouseWheelDown()
         {
-            DownCommand?.Execute(null);
+            if (DownCommand?.CanExecute(null) ?? false)
+                DownCommand.Execute(null);
             AssociatedObject.RaiseEvent(new RoutedEventArgs(MouseWheelDownEvent, this));
             CommandManager.InvalidateRequerySuggested();
         }

@@ -61,15 +61,16 @@ namespace FTM.Shared.Controls.WPFBehaviors
         {
             if (null != property && !string.IsNullOrEmpty(key))
             {
-                // Collects matches in item order, keyed by the upper-cased value. A pressed "A" is
-                // compared as the string "A", so "Alice" and "ANN" both match.
-                var itemsByPropertyValues = new Dictionary<string, object>();
+                // Collects matches in item order, each with its upper-cased value, which several
+                // items may share. A pressed "A" is compared as the string "A", so "Alice" and
+                // "ANN" both match.
+                var itemsByPropertyValues = new List<KeyValuePair<string, object>>();
                 foreach (var themeColor in AssociatedObject.Items)
                 {
                     var propertyValue = property.GetValue(themeColor)?.ToString().ToUpper();
                     if ((propertyValue?.StartsWith(key) ?? false))
                     {
-                        itemsByPropertyValues.Add(propertyValue, themeColor);
+                        itemsByPropertyValues.Add(new KeyValuePair<string, object>(propertyValue, themeColor));
                     }
                 }
                 var selectedItemProperty = AssociatedObject.SelectedItem != null
@@ -83,7 +84,7 @@ namespace FTM.Shared.Controls.WPFBehaviors
                     while (targetEnum.MoveNext())
                     {
                         var value = targetEnum.Current;
-                        if (value.Key.Equals(selectedItemProperty))
+                        if (Equals(value.Value, AssociatedObject.SelectedItem))
                         {
                             return (!targetEnum.MoveNext()) ? itemsByPropertyValues.FirstOrDefault().Value : targetEnum.Current.Value;
                         }

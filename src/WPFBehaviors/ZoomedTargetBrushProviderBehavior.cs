@@ -159,12 +159,12 @@ namespace FTM.Shared.Controls.WPFBehaviors
 
         private void AssociatedObject_MouseMove(object sender, MouseEventArgs e)
         {
-            // Position relative to the window, so the pointer and the element bounds below share
-            // one coordinate space.
-            UpdateZoomedTargetBrush(e.GetPosition(null));
+            // Position relative to the element, the space in which the brush's absolute Viewbox
+            // is read.
+            UpdateZoomedTargetBrush(e.GetPosition(AssociatedObject));
         }
 
-        private void UpdateZoomedTargetBrush(Point windowPoint)
+        private void UpdateZoomedTargetBrush(Point elementPoint)
         {
             // The brush is created lazily on the first move and then reused; only its Viewbox
             // changes per move.
@@ -190,20 +190,18 @@ namespace FTM.Shared.Controls.WPFBehaviors
             // Centres the source area on the pointer. Example: pointer (200,150) and a 50x50 area
             // give the rect (175,125,50,50).
             var zoomRectFloatedJustInThePointerCenter = new Rect(
-                windowPoint.X - zoomRectWidthCorrectedByZoomFactor / 2,
-                windowPoint.Y - zoomRectHeightCorrectedByZoomFactor / 2,
+                elementPoint.X - zoomRectWidthCorrectedByZoomFactor / 2,
+                elementPoint.Y - zoomRectHeightCorrectedByZoomFactor / 2,
                 zoomRectWidthCorrectedByZoomFactor,
                 zoomRectHeightCorrectedByZoomFactor);
 
-            // The element bounds in window coordinates, from its top-left to its bottom-right
+            // The element bounds in its own coordinates, from its top-left to its bottom-right
             // corner.
-            var windowRect = new Rect(
-                AssociatedObject.TranslatePoint(new Point(), null),
-                AssociatedObject.TranslatePoint(new Point(AssociatedObject.RenderSize.Width, AssociatedObject.RenderSize.Height), null));
+            var elementRect = new Rect(new Point(), AssociatedObject.RenderSize);
 
             // Clipping to the element keeps the view from showing space outside it near the edges;
             // with no overlap Rect.Intersect gives Rect.Empty.
-            ZoomedTargetBrush.Viewbox = Rect.Intersect(windowRect, zoomRectFloatedJustInThePointerCenter);
+            ZoomedTargetBrush.Viewbox = Rect.Intersect(elementRect, zoomRectFloatedJustInThePointerCenter);
         }
 
         private static bool IsPositiveDoubleValue(object value) => (double)value > 0.0;

@@ -16,11 +16,11 @@ namespace FTM.Shared.Controls.WPFControls
         {
             MinWidthProperty = DependencyProperty.Register("MinWidth", typeof(double),
                                     typeof(GridViewColumnEx),
-                                    new PropertyMetadata((double)0),
+                                    new PropertyMetadata((double)0, OnWidthLimitChanged),
                                     IsMinWidthValid);
             MaxWidthProperty = DependencyProperty.Register("MaxWidth", typeof(double),
                                     typeof(GridViewColumnEx),
-                                    new PropertyMetadata(double.PositiveInfinity),
+                                    new PropertyMetadata(double.PositiveInfinity, OnWidthLimitChanged),
                                     IsMaxWidthValid);
 
             WidthProperty.OverrideMetadata(typeof(GridViewColumnEx),
@@ -36,6 +36,15 @@ namespace FTM.Shared.Controls.WPFControls
             // 50..200 becomes 50. If MinWidth exceeds MaxWidth, MaxWidth wins. A NaN (auto) width
             // stays NaN because Math.Max and Math.Min pass NaN through.
             return Math.Min(Math.Max(width, minWidth), maxWidth);
+        }
+
+        /// <summary>
+        /// Width is coerced again whenever a limit changes, so the limits hold whatever order the
+        /// three are set in.
+        /// </summary>
+        private static void OnWidthLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            d.CoerceValue(WidthProperty);
         }
 
         public static readonly DependencyProperty MinWidthProperty;

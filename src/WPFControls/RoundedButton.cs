@@ -20,10 +20,11 @@ namespace FTM.Shared.Controls.WPFControls
 
             // This implicit Border style, keyed by type, reaches template Borders that set no
             // Style of their own. Binding to this button keeps later CornerRadius changes live.
+            // It replaces the one of an earlier template application.
             Style applicationCornerStyle = new Style(typeof(Border));
             applicationCornerStyle.Setters.Add(new Setter(Border.CornerRadiusProperty, new Binding("CornerRadius") { Source = this }));
 
-            Resources.Add(typeof(Border), applicationCornerStyle);
+            Resources[typeof(Border)] = applicationCornerStyle;
         }
     }
 }

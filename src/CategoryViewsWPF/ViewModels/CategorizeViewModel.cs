@@ -359,7 +359,8 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.ViewModels
 
         private CategoryViewModel GetNextCategory()
         {
-            var categories = Nodes.FirstOrDefault()?.Categories;
+            // The neighbour is taken from the node that holds the selected category.
+            var categories = Nodes.FirstOrDefault(x => x.Categories.Contains(SelectedCategory))?.Categories;
             if (categories == null)
             {
                 return null;

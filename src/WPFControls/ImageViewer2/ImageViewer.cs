@@ -506,6 +506,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
                 viewPort.UpdateLayout();
             }
             renderImage.Render(viewPort);
+            // The overlay leaves the temporary canvas, so a tool can hand the same element to the
+            // next save.
+            viewPort.Children.Clear();
             return renderImage;
         }
 

@@ -28,9 +28,12 @@ namespace FTM.Shared.Controls.WPFTools.DragDrop
             if (itemsControl == null)
                 return null;
 
-            // ContainerFromElement gives null when dragElement is not inside an item. Verify then
-            // throws for the null element.
+            // ContainerFromElement gives null when dragElement is not inside an item, for example
+            // on the control's empty area; then there is nothing to drag.
             var containerElement = (UIElement)itemsControl.ContainerFromElement(dragElement);
+            if (containerElement == null)
+                return null;
+
             return new DragInfo(
                 containerElement,
                 GetActualDragDataObject(itemsControl, containerElement),

@@ -206,10 +206,10 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
         private static GeometryGroup GetWatermarkTextGeomerty(WaterMarkTool owner, string text, double spacing, double fontSize, FontFamily fontFamily)
         {
             var geometryGroup = new GeometryGroup();
-            Geometry geometry = new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.RightToLeft, new Typeface(fontFamily, owner.FontStyle, owner.FontWeight, owner.FontStretch), fontSize, Brushes.Transparent)
+            Geometry geometry = new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(fontFamily, owner.FontStyle, owner.FontWeight, owner.FontStretch), fontSize, Brushes.Transparent)
                 .BuildGeometry(new Point());
             geometryGroup.Children.Add(geometry);
-            geometryGroup.Children.Add(new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.RightToLeft, new Typeface(fontFamily, owner.FontStyle, owner.FontWeight, owner.FontStretch), fontSize, Brushes.Transparent)
+            geometryGroup.Children.Add(new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(fontFamily, owner.FontStyle, owner.FontWeight, owner.FontStretch), fontSize, Brushes.Transparent)
                 .BuildGeometry(new Point(geometry.Bounds.Width, geometry.Bounds.Height + spacing)));
             return geometryGroup;
         }

@@ -40,9 +40,12 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         /// </summary>
         public FaceHighlightItem()
         {
-            // The parent is found only once the item is in the visual tree.
+            // The parent is found only once the item is in the visual tree. Loaded fires again
+            // after each unload, so the handlers are removed before they are added.
             Loaded += (s, a) =>
             {
+                ParentSelector.SelectionChanged -= OnParentSelectionChanged;
+                ParentSelector.ChildEnabledChanged -= OnEnabledChanged;
                 ParentSelector.SelectionChanged += OnParentSelectionChanged;
                 ParentSelector.ChildEnabledChanged += OnEnabledChanged;
             };
@@ -80,7 +83,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
 
         /// <summary>
         /// On removal from an old parent the cached parent is still that old one, so the handlers
-        /// are removed from it.
+        /// are removed from it; the cache is then cleared, so the next load finds the new parent.
         /// </summary>
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
@@ -89,6 +92,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
                 return;
             ParentSelector.SelectionChanged -= OnParentSelectionChanged;
             ParentSelector.ChildEnabledChanged -= OnEnabledChanged;
+            _parentSelector = null;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using FTM.Shared.Controls.WPFControls.ImageViewer2.EventArgs;
 using FTM.Shared.Controls.WPFUtils;
 
 namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
@@ -20,6 +21,8 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         public HighlightingFacesPanel()
         {
             Loaded += OnLoaded;
+            // The parent's handler goes with each unload, and the next load subscribes again.
+            Unloaded += (s, a) => { if (_parent != null) _parent.ZoomChanged -= OnParentZoomChanged; };
         }
 
         /// <summary>
@@ -33,9 +36,11 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
                 throw new ArgumentNullException("_parent");
             // Boxes are placed in zoomed image coordinates, so every zoom change needs a new
             // arrange.
-            _parent.ZoomChanged += (s, a) => { InvalidateArrange(); };
+            _parent.ZoomChanged += OnParentZoomChanged;
             InvalidateArrange();
         }
+
+        private void OnParentZoomChanged(object sender, ZoomEventArgs e) => InvalidateArrange();
 
 
         private Rect GetChildRefPos(FrameworkElement child)

@@ -116,9 +116,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         static void OnImageStartPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (!(d is ProfileCropTool owner) || !(e.NewValue is Stretch value)) return;
-            // Only switching to FitToImage after the template is ready refits the current
-            // selection, with no animation.
-            if (value == Stretch.FitToImage && owner.IsInitVisualTree)
+            // Only switching to FitToImage after the template is ready and the tool has its viewer
+            // refits the current selection, with no animation.
+            if (value == Stretch.FitToImage && owner.IsInitVisualTree && owner._viewer != null)
             {
                 var newViewPort = owner.GetNewViewPort(owner.SelectedRect);
                 owner._viewer.PSetViewPort(newViewPort, TimeSpan.Zero);
