@@ -37,19 +37,20 @@ namespace FTM.Shared.Controls
       // Cancelling first stops an older pending delay or result. The new source gives this search
       // its own token.
       CancelToken();
+      var token = _cancellationTokenSource.Token;
       UpdateProcess(false);
 
       int foundIndex = -1;
       try
       {
-        // If a newer call or Cancel cancels this delay, the catch reports the end of the search
-        // and -1 is returned.
-        await Task.Delay(kWaitingMilliSeconds, _cancellationTokenSource.Token);
-        _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+        // If a newer call or Cancel cancels this search, -1 is returned. Its end is reported by
+        // Cancel, or by the newer search, which is still under way.
+        await Task.Delay(kWaitingMilliSeconds, token);
+        token.ThrowIfCancellationRequested();
 
         foundIndex = await WaitSearchComplete(provider, personName, isUseReversedName);
       }
-      catch { UpdateProcess(true); }
+      catch { if (!token.IsCancellationRequested) UpdateProcess(true); }
 
       return foundIndex;
     }
@@ -67,7 +68,8 @@ namespace FTM.Shared.Controls
         return foundPersonIndex;
       } 
       finally {
-        UpdateProcess(true);
+        if (!token.IsCancellationRequested)
+          UpdateProcess(true);
       }
     }
 

@@ -88,10 +88,16 @@ namespace FTM.Shared.Controls {
     #region destruction
 
     /// <summary>
-    /// C# Finalize method. Cannot be called explicitly.
+    /// C# Finalize method. Cannot be called explicitly. The controls belong to their UI thread, so
+    /// Cleanup is posted there, through the strip or the nearest host with a handle.
     /// </summary>
     ~HiddenMenuManager() {
-      this.Cleanup();
+      try {
+        _menuStrip?.BeginInvoke(new Action(this.Cleanup));
+      }
+      catch (InvalidOperationException) {
+        // No handle to post through: the host is gone or not shown, and disposes the strip itself.
+      }
     }
 
 

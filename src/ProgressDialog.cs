@@ -604,10 +604,10 @@ namespace FTM.Shared.Controls
                 {
                     DoSetRange(minimum, maximum);
                 }
-                // The raw arguments are stored, including -1 for "unchanged". SetPosition's 1%
-                // threshold is computed from these values, not from the bar.
-                rangeFrom = minimum;
-                rangeTo = maximum;
+                // The bar's range is stored as DoSetRange left it, so -1 keeps a bound unchanged
+                // here too. SetPosition's 1% threshold is computed from these values.
+                rangeFrom = progressBar.Minimum;
+                rangeTo = progressBar.Maximum;
             }
             catch (Exception)
             {
@@ -743,11 +743,12 @@ namespace FTM.Shared.Controls
         {
             try
             {
-                // The bar is updated when the value is 0 or has moved more than rangeTo / 50 (at
-                // most 100) since the last update. Example: rangeTo 1000 gives 20. The initial
-                // -100 lets the first call through.
+                // The bar is updated when the value is 0, reaches rangeTo, moves backwards (as when
+                // a new range starts again) or has moved more than rangeTo / 50 (at most 100) since
+                // the last update. Example: rangeTo 1000 gives 20. The initial -100 lets the first
+                // call through.
                 int scopeStep = Math.Min(100, rangeTo / 50);
-                if (val == 0 || val - lastUpdateValue > scopeStep)
+                if (val == 0 || val == rangeTo || val < lastUpdateValue || val - lastUpdateValue > scopeStep)
                 {
                     lastUpdateValue = val;
 
@@ -1004,13 +1005,13 @@ namespace FTM.Shared.Controls
                     if (updateLabel == null)
                     {
                         // The multiplication by 100L avoids int overflow on large values. Example:
-                        // Value 3 in 0..8 gives 300 / 8 = 37. With estimateTime set, no percentage
-                        // text is written.
-                        Text = string.Format(updateText, (progressBar.Value * 100L) / (progressBar.Maximum - progressBar.Minimum));
+                        // Value 3 in 0..8 gives 300 / 8 = 37, and in 2..10 gives 100 / 8 = 12.
+                        // With estimateTime set, no percentage text is written.
+                        Text = string.Format(updateText, ((progressBar.Value - progressBar.Minimum) * 100L) / (progressBar.Maximum - progressBar.Minimum));
                     }
                     else
                     {
-                        updateLabel.Text = string.Format(updateText, (progressBar.Value * 100L) / (progressBar.Maximum - progressBar.Minimum));
+                        updateLabel.Text = string.Format(updateText, ((progressBar.Value - progressBar.Minimum) * 100L) / (progressBar.Maximum - progressBar.Minimum));
                     }
                 }
             }

@@ -22,21 +22,28 @@ namespace FTM.Shared.Controls.WinForm
             if (contextControl == null || contextControl.IsDisposed)
                 return false;
 
-            if (!contextControl.IsHandleCreated)
+            // The handle is checked again under the lock that the flush takes its queue under, so
+            // an action is either queued before the flush or finds the handle and runs below.
+            lock (DeferredActionStorage)
             {
-                if (DeferredActionStorage.TryGetValue(contextControl, out var queue))
+                if (!contextControl.IsHandleCreated)
                 {
-                    queue.Enqueue(uiAction);
-                }
-                else
-                {
-                    // The HandleCreated handler is subscribed only with the first queued action,
-                    // so each control gets one subscription.
-                    DeferredActionStorage.Add(contextControl, new Queue<Action>(new[] { uiAction }));
-                    contextControl.HandleCreated += ControlOnHandleCreated;
-                }
+                    if (DeferredActionStorage.TryGetValue(contextControl, out var queue))
+                    {
+                        queue.Enqueue(uiAction);
+                    }
+                    else
+                    {
+                        // The HandleCreated handler is subscribed only with the first queued
+                        // action, so each control gets one subscription. A control disposed before
+                        // it has a handle leaves the dictionary too.
+                        DeferredActionStorage.Add(contextControl, new Queue<Action>(new[] { uiAction }));
+                        contextControl.HandleCreated += ControlOnHandleCreated;
+                        contextControl.Disposed += (s, e) => { lock (DeferredActionStorage) DeferredActionStorage.Remove((Control)s); };
+                    }
 
-                return false;
+                    return false;
+                }
             }
 
             // Posts across threads and runs inline on the UI thread.
@@ -58,33 +65,32 @@ namespace FTM.Shared.Controls.WinForm
 
             // Unsubscribed first so a recreated handle does not replay anything.
             control.HandleCreated -= ControlOnHandleCreated;
-            if (!DeferredActionStorage.TryGetValue(control, out var queue))
-                return;
-
-            try
+            Queue<Action> queue;
+            lock (DeferredActionStorage)
             {
-                bool useBeginInvoke = control.InvokeRequired;
-                if (useBeginInvoke)
-                {
-                    while (queue.Count > 0)
-                    {
-                        var item = queue.Dequeue();
+                if (!DeferredActionStorage.TryGetValue(control, out queue))
+                    return;
 
-                        if (item != null)
-                            control.BeginInvoke(item);
-                    }
-                }
-                else
+                // The entry is removed before any action runs, so the control is not kept in the
+                // static dictionary even if one throws, and no later action joins this queue.
+                DeferredActionStorage.Remove(control);
+            }
+
+            bool useBeginInvoke = control.InvokeRequired;
+            if (useBeginInvoke)
+            {
+                while (queue.Count > 0)
                 {
-                    while (queue.Count > 0)
-                        queue.Dequeue()?.Invoke();
+                    var item = queue.Dequeue();
+
+                    if (item != null)
+                        control.BeginInvoke(item);
                 }
             }
-            finally
+            else
             {
-                // The entry is removed even if an action throws, so the control is not kept in the
-                // static dictionary.
-                DeferredActionStorage.Remove(control);
+                while (queue.Count > 0)
+                    queue.Dequeue()?.Invoke();
             }
         }
     }

@@ -121,6 +121,16 @@ namespace FTM.Shared.Controls.Tests
             Assert.Equal(new[] { "result 1" }, ui.Calls.Where(c => c.StartsWith("result")));
             Assert.Equal(1, ui.Calls.Count(c => c == "begin"));
             Assert.Equal("end", ui.Calls.Last());
+
+            // The older wait ends while the UI thread is busy; the newer call comes before the
+            // older one goes on.
+            ui.Calls.Clear();
+            older = manager.SearchAsync(people, "Adams");
+            Thread.Sleep(700);
+            newer = manager.SearchAsync(people, "Smith");
+            Assert.Equal(-1, await older);
+            Assert.Equal(2, await newer);
+            Assert.Equal(new[] { "begin", "result 2", "end" }, ui.Calls);
         });
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using FTM.Shared.Controls;
 using Xunit;
@@ -59,6 +61,16 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Empty(window.Controls.OfType<MenuStripEx>());
                 Assert.False(window.Press(Keys.Control | Keys.A));
                 manager.Dispose();
+
+                // A manager left to the finalizer thread has its cleanup run on the window's
+                // thread.
+                manager = new HiddenMenuManager(window);
+                var finalize = typeof(HiddenMenuManager).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic);
+                Task.Run(() => finalize.Invoke(manager, null)).Wait();
+                GC.SuppressFinalize(manager);
+                Assert.Single(window.Controls.OfType<MenuStripEx>());
+                Application.DoEvents();
+                Assert.Empty(window.Controls.OfType<MenuStripEx>());
             }
         }
 

@@ -242,7 +242,7 @@ namespace FTM.Shared.Controls.Tests
         }
 
         [Fact]
-        public void SetPosition_MovesTheBarOnlyPastOnePercentBackwardsOrAtTheEnd()
+        public void SetPositionAndStepTo_MoveTheBarOnlyPastTheirStepBackwardsOrAtTheEnd()
         {
             using (var dlg = new ProgressDialog("T", false, 1000, (Thread)null))
             {
@@ -258,6 +258,14 @@ namespace FTM.Shared.Controls.Tests
                 Assert.Equal(10, bar.Value);
                 dlg.SetPosition(1000);
                 Assert.Equal(1000, bar.Value);
+
+                dlg.StepTo(990);
+                Assert.Equal(990, bar.Value);
+                dlg.StepTo(1000);
+                Assert.Equal(1000, bar.Value);
+                dlg.SetRange(0, 100);
+                dlg.StepTo(5);
+                Assert.Equal(5, bar.Value);
             }
         }
     }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using FTM.Shared.Controls;
 using FTM.Shared.Controls.WinForm;
@@ -63,6 +65,23 @@ namespace FTM.Shared.Controls.Tests
             Assert.False(UiActionHelper.ProcessWithDeferred(control, () => ran.Add(4)));
             Assert.False(UiActionHelper.ProcessWithDeferred(null, () => ran.Add(5)));
             Assert.Equal(3, ran.Count);
+
+            // Two threads that queue for the same new control at once both have their action run.
+            for (int i = 0; i < 1000; i++)
+            {
+                var fresh = new Control();
+                int count = 0;
+                var start = new Barrier(2);
+                Action queueOne = () =>
+                {
+                    start.SignalAndWait();
+                    UiActionHelper.ProcessWithDeferred(fresh, () => Interlocked.Increment(ref count));
+                };
+                Task.WaitAll(Task.Factory.StartNew(queueOne, TaskCreationOptions.LongRunning), Task.Factory.StartNew(queueOne, TaskCreationOptions.LongRunning));
+                fresh.CreateControl();
+                Assert.Equal(2, count);
+                fresh.Dispose();
+            }
         }
 
         [Fact]

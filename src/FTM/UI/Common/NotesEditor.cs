@@ -48,6 +48,7 @@ namespace FTM.UI.Common
         /// </summary>
         int _noteSizeLimit = 1048576;
         Object _owner;
+        Control _resizeParent;
         NoteOwner _ownerType;
         bool _shortCutHandled = false;
         const int WM_KEYDOWN = 0x0100;
@@ -1180,13 +1181,13 @@ namespace FTM.UI.Common
         {
             if (_activeNoteItem?.Note == null && rtb.Text.Length > 0) return true;
             if (_activeNoteItem?.Note == null && rtb.Text.Length == 0) return false;
-            // A cleared list is rebuilt so the comparison below has a stored note to compare with.
+            // A cleared list is rebuilt first.
             if ((_notesList?.Count ?? 0) == 0) GenerateNotesList();
             if ((_notesList?.Count ?? 0) == 0) return rtb.Text.Length > 0;
 
-            // Only the first item is compared, so for a Person on the research tab the general
-            // note is what gets compared.
-            string itemNote = _notesList?.FirstOrDefault()?.Note?.Text;
+            // The note shown in the box is what gets compared, the research note on a Person's
+            // research tab.
+            string itemNote = _activeNoteItem.Note.Text;
 
             // Stored RTF is compared with the box's RTF and stored plain text with the box's text.
             // A formatting-only change to a plain-text note is not counted as a change.
@@ -1630,6 +1631,12 @@ namespace FTM.UI.Common
 
         private void NotesEditor_ParentChanged(object sender, EventArgs e)
         {
+            // Only the current parent's resizing resizes the editor, so the old parent lets go.
+            if (_resizeParent != null)
+            {
+                _resizeParent.Resize -= Parent_Resize;
+            }
+            _resizeParent = this.Parent;
             if (this.Parent != null)
             {
                 this.Parent.Resize += Parent_Resize;
@@ -1936,6 +1943,7 @@ namespace FTM.UI.Common
             tx.PageMargins = new PageMargins(100, 100, 100, 100);
             tx.Print(title);
             tx.Clear();
+            tx.Dispose();
             _hiddenRTB.Clear();
         }
 
@@ -2040,6 +2048,14 @@ namespace FTM.UI.Common
                 if (null != _presenter)
                 {
                     _presenter.Dispose();
+                }
+                // The speller is shared and outlives this editor, so the editor's handlers go.
+                if (null != spelling)
+                {
+                    spelling.DeletedWord -= spelling_DeletedWord;
+                    spelling.EndOfText -= spelling_EndOfText;
+                    spelling.ReplacedWord -= spelling_ReplacedWord;
+                    spelling.SuggestionForm.VisibleChanged -= SuggestionForm_VisibleChanged;
                 }
                 if (components != null)
                 {
