@@ -491,7 +491,7 @@ namespace FTM.Shared.Controls.FullTextEditor
 
                         case SmartStoryControlType.EndList:
                             {
-                                textControl.Selection.ListFormat.Type = ListType.Bulleted;
+                                textControl.Selection.ListFormat.Type = ListType.None;
                                 textControl.Selection.ParagraphFormat.LeftIndent = 0;
                                 _inList = false;
                                 break;
@@ -669,7 +669,8 @@ namespace FTM.Shared.Controls.FullTextEditor
                 case SmartStoryObjectType.SiblingCount:
                     {
                         var fat = GetFamilyGroup(dataManager, (PersonID)insertObject.ObjectId);
-                        var siblingCount = GetSiblings(fat).Count() - 1;
+                        // A person without preferred parents has no known siblings.
+                        var siblingCount = (GetSiblings(fat)?.Count() ?? 1) - 1;
 
                         return siblingCount.ToCardinal("W");
                     }
@@ -819,8 +820,9 @@ namespace FTM.Shared.Controls.FullTextEditor
 
             for (int i = 0; i < _citations.Count; i++)
             {
+                // A citation deleted from the data keeps its number, with no text.
                 ICitation citation = dataManager.Citations.Get(_citations[i]);
-                citationDisplayText.Append($"{i + 1} {RtfUtils.RtfToText(citation.ToString())}\n");
+                citationDisplayText.Append($"{i + 1} {RtfUtils.RtfToText(citation?.ToString())}\n");
             }
 
             citationField.Text = citationDisplayText.ToString();

@@ -67,8 +67,14 @@ namespace FTM.Shared.Controls.ImageProcessing
             };
             // Order matters: GDI's native decoders are tried first and JP2 is the fallback. The
             // first decoder that succeeds is returned, and null means none could read the stream.
+            // Each decoder reads from where the image starts, whatever the one before it read.
+            var start = stream.CanSeek ? stream.Position : 0;
             foreach (var decoderType in supportedDecoders)
             {
+                if (stream.CanSeek)
+                {
+                    stream.Position = start;
+                }
                 var decoder = (GdiBitmapDecoderLite) Activator.CreateInstance(decoderType);
                 if (decoder.TryReadFrom(stream, fileExt))
                 {
@@ -127,6 +133,8 @@ namespace FTM.Shared.Controls.ImageProcessing
                 {
                     new GdiBitmapFrameLite(this,  bitmap)
                 };
+                // The frame keeps a copy, so the decoded bitmap is let go here.
+                bitmap.Dispose();
                 return true;
             }
             return false;

@@ -73,14 +73,13 @@ namespace FTM.Shared.Controls.ImageProcessing
                         baseFrame = fullFrame;
                         break;
                     case GifFrameDisposalMethod.RestoreBackground:
-                        // The whole canvas, not just the frame's rectangle, is filled with the
-                        // background colour.
-                        baseFrame = FillFrame(fullFrame, metadata.BackgroundColor);
+                        // Only the frame's rectangle is filled with the background colour; the
+                        // rest of the canvas stays as the frame left it.
+                        baseFrame = FillFrame(fullFrame, metadata);
                         break;
                     case GifFrameDisposalMethod.RestorePrevious:
-                        // If the frame covered the whole canvas, the canvas starts empty.
-                        // Otherwise only the frame's rectangle is cleared.
-                        baseFrame = IsFullFrame(metadata, fullSize) ? null : ClearFrameArea(fullFrame, metadata);
+                        // The canvas goes back to what it was before this frame, which baseFrame
+                        // still holds.
                         break;
 
                 }
@@ -120,19 +119,23 @@ namespace FTM.Shared.Controls.ImageProcessing
             return rtb;
         }
 
-        private static BitmapSource FillFrame(BitmapSource fullFrame, Color color)
+        private static BitmapSource FillFrame(BitmapSource fullFrame, GifFrameMetadata metadata)
         {
             var dpi = TransformUtils.GetDPI();
             var dv = new DrawingVisual();
             using (var dc = dv.RenderOpen())
             {
-                var brush = new SolidColorBrush(color);
+                var brush = new SolidColorBrush(metadata.BackgroundColor);
                 if (brush.CanFreeze)
                 {
                     brush.Freeze();
                 }
-                dc.DrawRectangle(brush, null,
-                                 new Rect(0, 0, fullFrame.Width, fullFrame.Height));
+                dc.DrawImage(fullFrame, new Rect(0, 0, fullFrame.Width, fullFrame.Height));
+                dc.DrawRectangle(brush, null, new Rect(
+                    TransformUtils.PixelToDip(metadata.Left, dpi.Item1),
+                    TransformUtils.PixelToDip(metadata.Top, dpi.Item2),
+                    TransformUtils.PixelToDip(metadata.Width, dpi.Item1),
+                    TransformUtils.PixelToDip(metadata.Height, dpi.Item2)));
             }
             var rtb = new RenderTargetBitmap(fullFrame.PixelWidth, fullFrame.PixelHeight,
                                              dpi.Item1, dpi.Item2, PixelFormats.Pbgra32);

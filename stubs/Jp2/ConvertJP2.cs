@@ -10,15 +10,11 @@ namespace jp2lib
     public static class ConvertJP2
     {
         /// <summary>
-        /// Decodes a JPEG 2000 file (a JP2 box file or a bare codestream), read from the start of the
-        /// stream, into an image made by the strategy; null when the data cannot be decoded.
+        /// Decodes a JPEG 2000 file (a JP2 box file or a bare codestream), read from the stream's
+        /// position on, into an image made by the strategy; null when the data cannot be decoded.
         /// </summary>
         public static object ImageFromFile(Stream stream, GDIBitmapCreationStrategy strategy, string fileExt)
         {
-            if (stream.CanSeek)
-            {
-                stream.Position = 0;
-            }
             var data = new MemoryStream();
             stream.CopyTo(data);
             var bytes = data.ToArray();

@@ -95,9 +95,10 @@ namespace FTM.Shared.Controls.Tests
             Insert(Item(SmartStoryObjectType.Age, "2:4", null));
             Insert(Item(SmartStoryObjectType.SiblingCount, "P1", null));
             Insert(Item(SmartStoryObjectType.ChildNumber, "P1", null));
+            Insert(Item(SmartStoryObjectType.SiblingCount, "P2", null));
             SmartStoryTextFieldHelper.ReloadDocumentCitations(_story, _data);
 
-            Assert.Equal(new[] { "John Smith was born in Leeds.1,2", "John Smith died.", "John Smith", "Smith", "Marriage", "10 years", "two", "second", "Citations\n1 Census 1901\n2 Parish register\n" }, FieldTexts());
+            Assert.Equal(new[] { "John Smith was born in Leeds.1,2", "John Smith died.", "John Smith", "Smith", "Marriage", "10 years", "two", "second", "zero", "Citations\n1 Census 1901\n2 Parish register\n" }, FieldTexts());
             Assert.StartsWith("Story: John Smith was born in Leeds.1,2 John Smith died.John Smith Smith ", _story.Text);
             Assert.True(IsSuperscript("Leeds.", "1,2"));
             Assert.Equal(120, _story.Selection.FontSize);
@@ -124,6 +125,11 @@ namespace FTM.Shared.Controls.Tests
             _helper.InitTextFields(_story, _data);
 
             Assert.Equal(new[] { "Baptised in Leeds.1,2", "Citations\n1 Parish register\n2 Letter\n" }, FieldTexts());
+
+            // A citation deleted from the data keeps its number with no text.
+            _data.CitationList.Remove("12");
+            SmartStoryTextFieldHelper.ReloadDocumentCitations(_story, _data);
+            Assert.Equal("Citations\n1 Parish register\n2 \n", FieldTexts()[1]);
         }
 
         [Fact]
