@@ -22,27 +22,31 @@ namespace FTM.Shared.Controls.WinForm
             if (contextControl == null || contextControl.IsDisposed)
                 return false;
 
-            // The handle is checked again under the lock that the flush takes its queue under, so
-            // an action is either queued before the flush or finds the handle and runs below.
-            lock (DeferredActionStorage)
+            if (!contextControl.IsHandleCreated)
             {
-                if (!contextControl.IsHandleCreated)
+                // The handle is checked again under the lock that the flush takes its queue under,
+                // so an action is either queued before the flush or finds the handle and runs
+                // below. A control that has its handle never takes the lock.
+                lock (DeferredActionStorage)
                 {
-                    if (DeferredActionStorage.TryGetValue(contextControl, out var queue))
+                    if (!contextControl.IsHandleCreated)
                     {
-                        queue.Enqueue(uiAction);
-                    }
-                    else
-                    {
-                        // The HandleCreated handler is subscribed only with the first queued
-                        // action, so each control gets one subscription. A control disposed before
-                        // it has a handle leaves the dictionary too.
-                        DeferredActionStorage.Add(contextControl, new Queue<Action>(new[] { uiAction }));
-                        contextControl.HandleCreated += ControlOnHandleCreated;
-                        contextControl.Disposed += (s, e) => { lock (DeferredActionStorage) DeferredActionStorage.Remove((Control)s); };
-                    }
+                        if (DeferredActionStorage.TryGetValue(contextControl, out var queue))
+                        {
+                            queue.Enqueue(uiAction);
+                        }
+                        else
+                        {
+                            // The HandleCreated handler is subscribed only with the first queued
+                            // action, so each control gets one subscription. A control disposed
+                            // before it has a handle leaves the dictionary too.
+                            DeferredActionStorage.Add(contextControl, new Queue<Action>(new[] { uiAction }));
+                            contextControl.HandleCreated += ControlOnHandleCreated;
+                            contextControl.Disposed += (s, e) => { lock (DeferredActionStorage) DeferredActionStorage.Remove((Control)s); };
+                        }
 
-                    return false;
+                        return false;
+                    }
                 }
             }
 
