@@ -10,15 +10,15 @@ using MyFamily.Shared.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using A = FTM.Data.Commands.Category;
-using CT = FTM.Shared.Controls.CategoryViewsWPF.TypesAndDTO;
-using FSCCCM = FTM.Shared.Controls.CategoryViewsWPF.Models;
+using FTM.Shared.Controls.CategoryViewsWPF.Models;
+using FTM.Shared.Controls.CategoryViewsWPF.TypesAndDTO;
+using CategoryCommands = FTM.Data.Commands.Category;
 
 namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
 {
     public class CategorizeController : WorkItemController
     {
-        public FSCCCM.CategorizeModel Model { get; private set; }
+        public CategorizeModel Model { get; private set; }
 
         public string Title { get; private set; }
 
@@ -40,7 +40,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
 
         private IList<ITask> SelectedTasks { get; set; }
 
-        private IDictionary<int, IList<string>> Categorizeds { get; set; }
+        private IDictionary<int, IList<string>> ItemCategories { get; set; }
 
         /// <summary>
         /// Task selection takes precedence over media selection; the owner is Null only when
@@ -53,12 +53,12 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
         {
             base.Run();
 
-            var tmpNodes = new List<CT.Node>();
+            var tmpNodes = new List<Node>();
             var ind = 0;
             AllCategories = DataService?.GetCategories(CategoryType);
             // The index is each name's position in AllCategories, so categories "A", "B", "C" get
             // indexes 0, 1, 2.
-            var tmpCategories = AllCategories?.Select(x => new CT.Category(ind++, x, false)).ToList();
+            var tmpCategories = AllCategories?.Select(x => new Category(ind++, x, false)).ToList();
 
             if (CategoryType == CategoryType.Media)
             {
@@ -71,12 +71,12 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
                 if (SelectedMedia is not null)
                 {
                     foreach (var med in SelectedMedia)
-                        tmpNodes.Add(new CT.Node((int)med.ID, med.Caption, GetCategories(med.Categories, tmpCategories)));
+                        tmpNodes.Add(new Node(med.ID, med.Caption, GetCategories(med.Categories, tmpCategories)));
 
                     // Each entry holds the media item's own Categories list, so ChangeState edits
                     // the media's categories in place. ToDictionary throws if two selected items
                     // share an ID.
-                    Categorizeds = SelectedMedia.ToDictionary(x => (int)x.ID, y => y.Categories);
+                    ItemCategories = SelectedMedia.ToDictionary(x => x.ID, y => y.Categories);
                 }
             }
             else
@@ -88,72 +88,72 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
 
                 if (selTask is not null)
                 {
-                    tmpNodes.Add(new CT.Node((int)selTask.ID, selTask.Text, GetCategories(selTask.Categories, tmpCategories)));
-                    Categorizeds = SelectedTasks.ToDictionary(x => (int)x.ID, y => y.Categories);
+                    tmpNodes.Add(new Node(selTask.ID, selTask.Text, GetCategories(selTask.Categories, tmpCategories)));
+                    ItemCategories = SelectedTasks.ToDictionary(x => x.ID, y => y.Categories);
                 }
                 else
                 {
                     // With no task, a single node with ID 0 is shown. Preselected names are
                     // checked; otherwise every category appears unchecked.
                     var cats = selCategory?.Count > 0 ? GetCategories(selCategory, tmpCategories) : tmpCategories;
-                    tmpNodes.Add(new CT.Node(0, string.Empty, cats));
+                    tmpNodes.Add(new Node(0, string.Empty, cats));
                 }
             }
 
-            Model = new FSCCCM.CategorizeModel(tmpNodes, tmpCategories, CategoryType);
+            Model = new CategorizeModel(tmpNodes, tmpCategories, CategoryType);
         }
 
         protected void ApplyToDatabase()
         {
             // Groups come out in the order each action type first appears in ChangedCategories, so
             // adds, deletes and renames run in whatever order the user made them.
-            foreach (var gg in Model.ChangedCategories.GroupBy(x => x.Type))
+            foreach (var group in Model.ChangedCategories.GroupBy(x => x.Type))
             {
-                switch (gg.Key)
+                switch (group.Key)
                 {
-                    case CT.ActionTypes.Add:
-                        AddCategory(gg);
+                    case ActionTypes.Add:
+                        AddCategory(group);
                         break;
 
-                    case CT.ActionTypes.Delete:
-                        DeleteCategory(gg);
+                    case ActionTypes.Delete:
+                        DeleteCategory(group);
                         break;
 
-                    case CT.ActionTypes.Rename:
-                        RenameCategory(gg);
+                    case ActionTypes.Rename:
+                        RenameCategory(group);
                         break;
 
-                    case CT.ActionTypes.ChangedState:
-                        ChangeState(gg);
+                    case ActionTypes.ChangedState:
+                        ChangeState(group);
                         break;
                 }
             }
         }
 
-        protected IList<(CT.ActionTypes Type, Action DbAction)> GetApplyToDatabaseActions()
+        protected IList<(ActionTypes Type, Action DbAction)> GetApplyToDatabaseActions()
         {
-            var retVal = new List<(CT.ActionTypes Type, Action DbAction)>();
+            var retVal = new List<(ActionTypes Type, Action DbAction)>();
 
             foreach (var groupItem in Model.ChangedCategories.GroupBy(x => x.Type))
             {
                 switch (groupItem.Key)
                 {
-                    case CT.ActionTypes.Add:
+                    case ActionTypes.Add:
                         // The lambda captures the group, and the group is re-enumerated only when
                         // the action is invoked.
-                        retVal.Add((CT.ActionTypes.Add, new Action(() => AddCategory(groupItem))));
+                        retVal.Add((ActionTypes.Add, () => AddCategory(groupItem)));
                         break;
 
-                    case CT.ActionTypes.Delete:
-                        retVal.Add((CT.ActionTypes.Delete, new Action(() => DeleteCategory(groupItem))));
+                    case ActionTypes.Delete:
+                        retVal.Add((ActionTypes.Delete, () => DeleteCategory(groupItem)));
                         break;
 
-                    case CT.ActionTypes.Rename:
-                        retVal.Add((CT.ActionTypes.Rename, new Action(() => RenameCategory(groupItem))));
+                    case ActionTypes.Rename:
+                        retVal.Add((ActionTypes.Rename, () => RenameCategory(groupItem)));
                         break;
 
-                    case CT.ActionTypes.ChangedState:
-                        retVal.Add((CT.ActionTypes.ChangedState, new Action(() => ChangeState(groupItem))));
+                    case ActionTypes.ChangedState:
+                        retVal.Add((ActionTypes.ChangedState, () => ChangeState(groupItem)));
                         break;
                 }
             }
@@ -168,7 +168,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
                 // SelectedMedia must be set here. Each media item is reported once, however many
                 // of its categories changed.
                 var changedMedia = Model.ChangedCategories.Select(x => x.MediaID).Distinct().ToList();
-                var ea = new MediaEventArgs(SelectedMedia.Where(x => changedMedia.Contains((int)x.ID)).ToList());
+                var ea = new MediaEventArgs(SelectedMedia.Where(x => changedMedia.Contains(x.ID)).ToList());
                 MediaChanged(this, new EventArgs<Tuple<MediaEventArgs, bool>>(Tuple.Create(ea, false)));
             }
         }
@@ -177,9 +177,9 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
         /// Matching is exact and case-sensitive. A name not found in checkCategories yields a null
         /// entry, and a null input list yields null.
         /// </summary>
-        private IList<CT.Category> GetCategories(IList<string> categorized, IList<CT.Category> checkCategories) => categorized?.Select(x => checkCategories.Where(y => y.Name.Equals(x)).Select(z => new CT.Category(z.Index, z.Name, true)).FirstOrDefault()).ToList();
+        private IList<Category> GetCategories(IList<string> categorized, IList<Category> checkCategories) => categorized?.Select(x => checkCategories.Where(y => y.Name.Equals(x)).Select(z => new Category(z.Index, z.Name, true)).FirstOrDefault()).ToList();
 
-        private void AddCategory(IEnumerable<CT.Actions> addCommands)
+        private void AddCategory(IEnumerable<Actions> addCommands)
         {
             var totCmds = addCommands?.Count();
 
@@ -190,19 +190,19 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
             {
                 // The using declaration disposes the command at the end of this block, so every
                 // add in the loop falls inside its scope.
-                using var cc = CategoryCommandCreator.Create<A.CommandAddCategory>(totCmds.Value);
+                using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandAddCategory>(totCmds.Value);
                 foreach (var f in addCommands)
                     ApplyAddCategory(f.Name);
             }
             else
             {
                 var cmdName = addCommands?.FirstOrDefault()?.Name;
-                using var cc = CategoryCommandCreator.Create<A.CommandAddCategory>(cmdName);
+                using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandAddCategory>(cmdName);
                 ApplyAddCategory(cmdName, cc);
             }
         }
 
-        private void ApplyAddCategory(string name, A.ICategoryCommandPostUpdate cmd = null)
+        private void ApplyAddCategory(string name, CategoryCommands.ICategoryCommandPostUpdate cmd = null)
         {
             var cats = AllCategories;
 
@@ -215,13 +215,13 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
             cmd?.UpdateCommand(DataService.GetCategoryId(Owner == CommandOwner.MediaList ? CategoryType.Media : CategoryType.Location, name));
         }
 
-        private void RenameCategory(IEnumerable<CT.Actions> renameCommands)
+        private void RenameCategory(IEnumerable<Actions> renameCommands)
         {
             var totCmds = renameCommands?.Count();
 
             if (totCmds > 1)
             {
-                using var cc = CategoryCommandCreator.Create<A.CommandEditCategory>(totCmds.Value);
+                using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandEditCategory>(totCmds.Value);
                 foreach (var f in renameCommands)
                     ApplyRenameCategory(f);
             }
@@ -229,20 +229,20 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
             {
                 var rCmd = renameCommands?.FirstOrDefault();
 
-                void ActionOfValue(int? value)
+                void Rename(int? categoryId)
                 {
-                    using var cc = CategoryCommandCreator.Create<A.CommandEditCategory>(rCmd?.Name, rCmd?.PrevName, value);
+                    using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandEditCategory>(rCmd?.Name, rCmd?.PrevName, categoryId);
                     ApplyRenameCategory(rCmd);
                 }
 
                 // The ID is fetched by the previous name before ApplyRenameCategory changes
                 // AllCategories.
-                var cc = DataService.GetCategoryId(Owner == CommandOwner.MediaList ? CategoryType.Media : CategoryType.Location, rCmd?.PrevName);
-                ActionOfValue(cc);
+                var categoryId = DataService.GetCategoryId(Owner == CommandOwner.MediaList ? CategoryType.Media : CategoryType.Location, rCmd?.PrevName);
+                Rename(categoryId);
             }
         }
 
-        private void ApplyRenameCategory(CT.Actions actions)
+        private void ApplyRenameCategory(Actions actions)
         {
             var cats = AllCategories;
 
@@ -258,32 +258,32 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
             }
         }
 
-        private void DeleteCategory(IEnumerable<CT.Actions> deleteCommands)
+        private void DeleteCategory(IEnumerable<Actions> deleteCommands)
         {
             var totCmds = deleteCommands?.Count();
 
             if (totCmds > 1)
             {
-                using var cc = CategoryCommandCreator.Create<A.CommandRemoveCategory>(totCmds.Value);
+                using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandRemoveCategory>(totCmds.Value);
                 foreach (var f in deleteCommands)
                     AllCategories.Remove(f.Name);
             }
             else
             {
                 var delString = deleteCommands?.FirstOrDefault()?.Name;
-                void ActionOfValue(int? value)
+                void Remove(int? categoryId)
                 {
-                    using var cc = CategoryCommandCreator.Create<A.CommandRemoveCategory>(delString, value);
+                    using var cc = CategoryCommandCreator.Create<CategoryCommands.CommandRemoveCategory>(delString, categoryId);
                     AllCategories.Remove(delString);
                 }
 
                 // The ID is fetched before the name is removed from AllCategories.
-                var cc = DataService.GetCategoryId(Owner == CommandOwner.MediaList ? CategoryType.Media : CategoryType.Location, delString);
-                ActionOfValue(cc);
+                var categoryId = DataService.GetCategoryId(Owner == CommandOwner.MediaList ? CategoryType.Media : CategoryType.Location, delString);
+                Remove(categoryId);
             }
         }
 
-        private void ChangeState(IEnumerable<CT.Actions> changeStateCommands)
+        private void ChangeState(IEnumerable<Actions> changeStateCommands)
         {
             IDisposable editCommand = null;
 
@@ -293,7 +293,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
                     var changedMedia = changeStateCommands.Select(x => x.MediaID).Distinct().ToList();
                     // Only media that are touched by a state change are wrapped in the edit
                     // command.
-                    editCommand = MediaCommandCreator.Create<CommandEditMedia>(SelectedMedia.Where(x => changedMedia.Contains((int)x.ID)).ToList(), (IMediaContainer)null, true, true);
+                    editCommand = MediaCommandCreator.Create<CommandEditMedia>(SelectedMedia.Where(x => changedMedia.Contains(x.ID)).ToList(), null, true, true);
                     break;
 
                 case CategoryType.Location:
@@ -318,7 +318,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.Controller
             {
                 foreach (var action in changeStateCommands.Where(x => x != null))
                 {
-                    var categorized = Categorizeds?.FirstOrDefault(x => x.Key.Equals(action.MediaID)).Value;
+                    var categorized = ItemCategories?.FirstOrDefault(x => x.Key.Equals(action.MediaID)).Value;
 
                     // This returns from the whole method, so actions after an unknown ID are not
                     // applied.

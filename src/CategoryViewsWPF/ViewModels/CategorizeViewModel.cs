@@ -90,7 +90,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.ViewModels
         {
             Ok = new RelayCommand(ApplyChanged);
             Cancel = new RelayCommand(() => CloseWindow(false));
-            Help = new RelayCommand(ShowHelpInfromation);
+            Help = new RelayCommand(ShowHelpInformation);
 
             Add = new RelayCommand(AddCategory);
             Edit = new RelayCommand(() => EditCategory(), () => SelectedCategory != null);
@@ -260,7 +260,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.ViewModels
             ActionCloseWindow?.Invoke(dialogResult);
         }
 
-        private void ShowHelpInfromation()
+        private void ShowHelpInformation()
         {
             string topic = Model.CategoryType == MyFamily.Shared.Interfaces.CategoryType.Media ?
                     FTM.Shared.Controls.Properties.Resources.MediaCategoryHelpPath
@@ -282,7 +282,7 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.ViewModels
                 return;
             }
 
-            //Changle check state
+            // Toggles the check state.
             bool newState = true != SelectedCategory.CheckState;
             SelectedCategory.SetCategoryState(newState);
 

@@ -94,11 +94,11 @@ namespace FTM.Shared.Controls.CategoryViewsWPF.ViewModels
         /// With true, each change raises StateChanged, which updates the summary. With false,
         /// states are cleared silently, as Reset does before restoring.
         /// </summary>
-        public void ClearAllSelection(bool raiseCollectionChangedEvent = true)
+        public void ClearAllSelection(bool raiseStateChanged = true)
         {
             foreach (CategoryViewModel category in Categories)
             {
-                if (raiseCollectionChangedEvent)
+                if (raiseStateChanged)
                 {
                     category.CheckState = false;
                 }
