@@ -91,7 +91,7 @@ namespace FTM.Shared.Controls.ColorPicker
 		private bool _isCanvasMouseDown = false;
 		private int _selectedCustomColorIndex;
 		private int _lightness = 50;
-		private Color _choosedColor;
+		private Color _chosenColor;
 		private BitmapSource _gradientImage;
 		private readonly int _gradientImageSize;
 
@@ -124,7 +124,7 @@ namespace FTM.Shared.Controls.ColorPicker
 		}
 
 		/// <summary>
-		/// Keeps hue and saturation of the chosen color and swaps only lightness; _choosedColor
+		/// Keeps hue and saturation of the chosen color and swaps only lightness; _chosenColor
 		/// itself is left unchanged, so moving the slider back restores the original tone.
 		/// </summary>
 		public int Lightness
@@ -136,7 +136,7 @@ namespace FTM.Shared.Controls.ColorPicker
 				{
 					_lightness = value;
 					var hslColor = ColorFormatConvertor.RgbtoHsl(
-						new ColorFormatConvertor.RgbColor(_choosedColor.R, _choosedColor.G, _choosedColor.B));
+						new ColorFormatConvertor.RgbColor(_chosenColor.R, _chosenColor.G, _chosenColor.B));
 					hslColor.L = value / 100.0;
 					var rgbColor = ColorFormatConvertor.HsltoRgb(hslColor);
 					// The converter truncates each channel to an int, so repeated round trips can
@@ -361,7 +361,7 @@ namespace FTM.Shared.Controls.ColorPicker
 		{
 			var lg = new LinearGradientBrush();
 			var hslColor = ColorFormatConvertor.RgbtoHsl(
-				new ColorFormatConvertor.RgbColor(_choosedColor.R, _choosedColor.G, _choosedColor.B));
+				new ColorFormatConvertor.RgbColor(_chosenColor.R, _chosenColor.G, _chosenColor.B));
 			var gradColor = ColorFormatConvertor.HsltoRgb(
 				new ColorFormatConvertor.HslColor(hslColor.H, hslColor.S, 0.5));
 			lg.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 255), 0));
@@ -394,28 +394,28 @@ namespace FTM.Shared.Controls.ColorPicker
 		}
 
 		/// <summary>
-		/// Passing false keeps _choosedColor and only refreshes the views derived from it.
+		/// Passing false keeps _chosenColor and only refreshes the views derived from it.
 		/// </summary>
-		private void UpdateColor(Color color, bool updateChoosedColor = true)
+		private void UpdateColor(Color color, bool updateChosenColor = true)
 		{
 			UpdateColorComponents(color);
-			OnColorUpdated(updateChoosedColor);
+			OnColorUpdated(updateChosenColor);
 		}
 
-		private void OnColorUpdated(bool updateChoosedColor)
+		private void OnColorUpdated(bool updateChosenColor)
 		{
-			if ( updateChoosedColor )
-				_choosedColor = Color.FromArgb(255, (byte)_colorR, (byte)_colorG, (byte)_colorB);
+			if ( updateChosenColor )
+				_chosenColor = Color.FromArgb(255, (byte)_colorR, (byte)_colorG, (byte)_colorB);
 
 			HueLinearGradient = GetLinearGradient();
 			var hslColor = ColorFormatConvertor.RgbtoHsl(
-				new ColorFormatConvertor.RgbColor(_choosedColor.R, _choosedColor.G, _choosedColor.B));
+				new ColorFormatConvertor.RgbColor(_chosenColor.R, _chosenColor.G, _chosenColor.B));
 			// Written to the field directly so the Lightness setter does not rerun its conversion.
 			_lightness = (int)(hslColor.L * 100);
 			RaisePropertyChanged(nameof(Lightness));
 			SetCursorPositionByHslColor(hslColor);
 			// The edited color always replaces the brush in the checked custom slot.
-			this[_selectedCustomColorIndex] = new SolidColorBrush(_choosedColor);
+			this[_selectedCustomColorIndex] = new SolidColorBrush(_chosenColor);
 		}
 
 		private void SetCursorPositionByHslColor(ColorFormatConvertor.HslColor hslColor)
@@ -453,13 +453,12 @@ namespace FTM.Shared.Controls.ColorPicker
 				{
 					// Hue depends on the column, saturation on the row, and lightness is always
 					// 0.5.
-					var rgbColor = ColorFormatConvertor.HsltoRgb(new ColorFormatConvertor.HslColor((int)(x * HueCoef), (double)(y / wbm.PixelWidth), 0.5));
+					var rgbColor = ColorFormatConvertor.HsltoRgb(new ColorFormatConvertor.HslColor((int)(x * HueCoef), y / wbm.PixelWidth, 0.5));
 					bits[i] = (byte)rgbColor.B;
-					bits[i + 1] = (byte)(rgbColor.G);
-					bits[i + 2] = (byte)(rgbColor.R);
+					bits[i + 1] = (byte)rgbColor.G;
+					bits[i + 2] = (byte)rgbColor.R;
 					bits[i + 3] = 255;
-					// Step of 4 matches the Bgra32 layout that bytesPerPixel computes.
-					i = i + 4;
+					i += bytesPerPixel;
 				}
 
 			wbm.WritePixels(new Int32Rect(0, 0, wbm.PixelWidth, wbm.PixelHeight), bits, wbm.PixelWidth * bytesPerPixel, 0);

@@ -31,16 +31,16 @@ namespace FTM.Shared.Controls.WPFBehaviors
 
         protected override void OnAttached()
         {
-            AssociatedObject.KeyDown += OnAssociatedObjectKeyUp;
+            AssociatedObject.KeyDown += OnAssociatedObjectKeyDown;
 
         }
 
         protected override void OnDetaching()
         {
-            AssociatedObject.KeyDown -= OnAssociatedObjectKeyUp;
+            AssociatedObject.KeyDown -= OnAssociatedObjectKeyDown;
         }
 
-        private void OnAssociatedObjectKeyUp(object sender, KeyEventArgs e)
+        private void OnAssociatedObjectKeyDown(object sender, KeyEventArgs e)
         {
             var key = e.Key.ToString();
             // The property is looked up on the first item's type, so all items are expected to
@@ -49,7 +49,7 @@ namespace FTM.Shared.Controls.WPFBehaviors
             var navField = itemType?.GetProperties().FirstOrDefault(x => x.Name.Equals(NavigationField));
             // F is marked handled here; every other key keeps routing.
             e.Handled = e.Key.Equals(Key.F);
-            AssociatedObject.SelectedItem = SetSelectedItem(key, navField);
+            AssociatedObject.SelectedItem = GetItemToSelect(key, navField);
             (AssociatedObject.ItemContainerGenerator.ContainerFromItem(AssociatedObject.SelectedItem) as ListBoxItem)?.Focus();
         }
 
@@ -57,7 +57,7 @@ namespace FTM.Shared.Controls.WPFBehaviors
         /// Returns the item to select, or the current selection when there is no property, no key
         /// or no match.
         /// </summary>
-        private object SetSelectedItem(string key, PropertyInfo property)
+        private object GetItemToSelect(string key, PropertyInfo property)
         {
             if (null != property && !string.IsNullOrEmpty(key))
             {
@@ -65,12 +65,12 @@ namespace FTM.Shared.Controls.WPFBehaviors
                 // items may share. A pressed "A" is compared as the string "A", so "Alice" and
                 // "ANN" both match.
                 var itemsByPropertyValues = new List<KeyValuePair<string, object>>();
-                foreach (var themeColor in AssociatedObject.Items)
+                foreach (var item in AssociatedObject.Items)
                 {
-                    var propertyValue = property.GetValue(themeColor)?.ToString().ToUpper();
+                    var propertyValue = property.GetValue(item)?.ToString().ToUpper();
                     if ((propertyValue?.StartsWith(key) ?? false))
                     {
-                        itemsByPropertyValues.Add(new KeyValuePair<string, object>(propertyValue, themeColor));
+                        itemsByPropertyValues.Add(new KeyValuePair<string, object>(propertyValue, item));
                     }
                 }
                 var selectedItemProperty = AssociatedObject.SelectedItem != null

@@ -28,15 +28,15 @@ namespace FTM.Shared.Controls.WPFBehaviors
         {
             // The search runs over the whole subtree, not just the sender, so the first invalid
             // field in tree order gets focus, not necessarily the one that just failed.
-            var elementWitError = ((UIElement)sender).FirstChild(child => child.IsVisible &&
+            var elementWithError = ((UIElement)sender).FirstChild(child => child.IsVisible &&
                                                          child.IsEnabled &&
                                                          Validation.GetHasError(child));
-            if (elementWitError != null)
+            if (elementWithError != null)
             {
                 UIElement elementToGetFocus = null;
                 // Only text and password boxes get selection and focus; for other invalid controls
                 // nothing changes.
-                switch (elementWitError)
+                switch (elementWithError)
                 {
                     case TextBox txtBox:
                         // Selecting all text lets the user overwrite the bad value at once.

@@ -139,7 +139,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
 
             DefaultStyleKey = typeof(ImageViewer);
             Animation = new AnimationViewPort(this, new PropertyPath(ViewPortProperty), new CubicEase { EasingMode = EasingMode.EaseInOut });
-            CurrentTool = (IImageTool)new DefaultImageTool();
+            CurrentTool = new DefaultImageTool();
         }
         #endregion
 
@@ -442,7 +442,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
                             // callback.
                             owner.Dispatcher.BeginInvoke((Action)delegate
                             {
-                                owner.InteralSetZoom(zoom);
+                                owner.InternalSetZoom(zoom);
                             });
                         }
                     }
@@ -467,13 +467,13 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
 
             if (_verticalScrollBar != null)
             {
-                _verticalScrollBar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(OnVerticalScrollBarValueChanged);
-                _verticalScrollBar.IsEnabledChanged += new DependencyPropertyChangedEventHandler(OnScrollBarEnabledChanged);
+                _verticalScrollBar.ValueChanged += OnVerticalScrollBarValueChanged;
+                _verticalScrollBar.IsEnabledChanged += OnScrollBarEnabledChanged;
             }
             if (_horizontalScrollBar != null)
             {
-                _horizontalScrollBar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(OnHorizontalScrollBarValueChanged);
-                _horizontalScrollBar.IsEnabledChanged += new DependencyPropertyChangedEventHandler(OnScrollBarEnabledChanged);
+                _horizontalScrollBar.ValueChanged += OnHorizontalScrollBarValueChanged;
+                _horizontalScrollBar.IsEnabledChanged += OnScrollBarEnabledChanged;
             }
 
             SetMinZoom(CalcMinZoomByBehavior());
@@ -568,7 +568,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             // TimeSpanMilliSec.
             if (animationBeh?.MoveViewPortTimeSpan != null && animationBeh.MoveViewPortTimeSpan >= 0)
             {
-                durationMilliSec = (double)animationBeh.MoveViewPortTimeSpan;
+                durationMilliSec = animationBeh.MoveViewPortTimeSpan;
             }
 
             PSetViewPort(rect, TimeSpan.FromMilliseconds(durationMilliSec));
@@ -694,7 +694,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
 
             CurrentTool =
                 (newContent as IImageTool) ??
-                    (IImageTool)new DefaultImageTool();
+                    new DefaultImageTool();
 
             if (IsControlInitialized)
             {
@@ -735,7 +735,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             ZoomBehaviorToNone();
             // The viewport moves opposite to the bar value, matching the negative range built by
             // ToScrollValue.
-            Rect vpOffset = locationViewPort(new Point(ViewPort.X + e.OldValue - e.NewValue, ViewPort.Y));
+            Rect vpOffset = LocationViewPort(new Point(ViewPort.X + e.OldValue - e.NewValue, ViewPort.Y));
             SetViewPort(vpOffset);
         }
 
@@ -746,7 +746,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
                 return;
             }
             ZoomBehaviorToNone();
-            Rect vpOffset = locationViewPort(new Point(ViewPort.X, ViewPort.Y + e.OldValue - e.NewValue));
+            Rect vpOffset = LocationViewPort(new Point(ViewPort.X, ViewPort.Y + e.OldValue - e.NewValue));
             SetViewPort(vpOffset);
         }
 
@@ -812,7 +812,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             ImagePositionChanging?.Invoke(this, args);
 
             // Written through SetInternalCurrentValue, so OnZoomChanged sees IsInternalUpdate and
-            // does not queue InteralSetZoom, which would otherwise move the viewport again from
+            // does not queue InternalSetZoom, which would otherwise move the viewport again from
             // inside a viewport change.
             SetInternalCurrentValue(ZoomProperty, zoom);
             UpdateScrollBars();
@@ -826,7 +826,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             {
                 return;
             }
-            var newViewPort = locationViewPort(pos);
+            var newViewPort = LocationViewPort(pos);
 
             SetViewPort(newViewPort);
         }
@@ -857,12 +857,12 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             var offsetX = ViewPort.X + (ViewPort.Width > ViewerSurface.Width ? deltaPixels * dw : deltaPixels / 2);
             var offsetY = ViewPort.Y + (ViewPort.Height > ViewerSurface.Height ? deltaPixels * dh : deltaPixels / 2);
             var height = ViewPort.Height - deltaPixels;
-            var with = ViewPort.Width - deltaPixels;
+            var width = ViewPort.Width - deltaPixels;
 
-            return new Rect(offsetX, offsetY, with, height);
+            return new Rect(offsetX, offsetY, width, height);
         }
 
-        private Rect locationViewPort(System.Windows.Point position, Rect viewPort = default(Rect))
+        private Rect LocationViewPort(System.Windows.Point position, Rect viewPort = default(Rect))
         {
             // Default(Rect) stands for "use the current ViewPort"; a real zero-sized rectangle at
             // the origin is treated the same way.
@@ -880,7 +880,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             {
                 viewPort = ViewPort;
             }
-            return locationViewPort(new Point(viewPort.X + position.X, viewPort.Y + position.Y), viewPort);
+            return LocationViewPort(new Point(viewPort.X + position.X, viewPort.Y + position.Y), viewPort);
         }
 
         private void UpdateScrollBars()
@@ -1260,7 +1260,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             }
         }
 
-        private void InteralSetZoom(double zoom)
+        private void InternalSetZoom(double zoom)
         {
             if (!IsControlInitialized)
             {
@@ -1307,21 +1307,21 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2
             // viewer extent), so values are negative and the bar moves opposite to the image.
             // Example: side 800, viewer 600 gives Minimum -1600, Maximum -1400; surface X -100
             // gives Value -1500.
-            double fyx = -viewPortSize * 2;
-            double sf = -viewPortSize - picViewSize;
-            double v = fyx - value;
-            if (v > sf)
+            double minimum = -viewPortSize * 2;
+            double maximum = -viewPortSize - picViewSize;
+            double v = minimum - value;
+            if (v > maximum)
             {
-                v = sf;
+                v = maximum;
             }
-            if (v < fyx)
+            if (v < minimum)
             {
-                v = fyx;
+                v = minimum;
             }
             var res = new ScrollBarValues();
             res.Value = v;
-            res.Maximum = sf;
-            res.Minimum = fyx;
+            res.Maximum = maximum;
+            res.Minimum = minimum;
             return res;
         }
 

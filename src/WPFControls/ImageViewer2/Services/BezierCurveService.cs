@@ -63,7 +63,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
         /// <summary>
         /// Same solution as CalculateParamByX, taken on the Y coordinates.
         /// </summary>
-        private IReadOnlyList<double> CalcualteParamByY(double y)
+        private IReadOnlyList<double> CalculateParamByY(double y)
         {
             var a = Start.Y - 2 * Abutting.Y + End.Y;
             var list = new List<double>();
@@ -80,9 +80,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
             return list;
         }
 
-        private IEnumerable<double> CalcualteXByY(double y)
+        private IEnumerable<double> CalculateXByY(double y)
         {
-            return CalcualteParamByY(y).Select(item => (1 - item) * (1 - item) * Start.X + 2 * item * (1 - item) * Abutting.X + item * item * End.X);
+            return CalculateParamByY(y).Select(item => (1 - item) * (1 - item) * Start.X + 2 * item * (1 - item) * Abutting.X + item * item * End.X);
         }
 
         private IEnumerable<double> CalculateYByX(double x)
@@ -106,7 +106,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
         #endregion  // Private
 
         #region [ Interface realizations ]
-        #region [ IRoolerCalculable ]
+        #region [ IZoomService ]
         #region [ Public ] 
         public void SetValue(double start, double end)
         {
@@ -146,10 +146,10 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
 
         public double GetExponent(double value)
         {
-            return CalcualteXByY(value).FirstOrDefault();
+            return CalculateXByY(value).FirstOrDefault();
         }
         #endregion  // Public
-        #endregion  // IRoolerCalculable
+        #endregion  // IZoomService
         #endregion  // Interface realizations
         #endregion  // Functions
     }

@@ -41,7 +41,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
 
         #region [ Functions ]
         #region [ Interface realizations ]
-        #region [ IRoolerCalculable ]
+        #region [ IZoomService ]
         #region [ Public ]
         public double GetValue(double value)
         {
@@ -98,7 +98,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Services
             SetPoints(s, e);
         }
         #endregion  // Public
-        #endregion  // IRooler Calculable
+        #endregion  // IZoomService
         #endregion  // Interface realizations            
         #region [ Private ]
         private void CalculateCoefficients()
