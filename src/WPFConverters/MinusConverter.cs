@@ -18,12 +18,12 @@ namespace FTM.Shared.Controls.WPFConverters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var doubleValue = System.Convert.ToDecimal(value);
+            var decimalValue = System.Convert.ToDecimal(value);
             // No culture is passed here, so a string parameter is parsed with the current thread
             // culture.
-            var doubleParameter = System.Convert.ToDecimal(parameter);
+            var decimalParameter = System.Convert.ToDecimal(parameter);
 
-            return System.Convert.ChangeType(doubleValue - doubleParameter, targetType);
+            return System.Convert.ChangeType(decimalValue - decimalParameter, targetType);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -42,8 +42,7 @@ namespace FTM.Shared.Controls.WPFUtils
 
         public static (double x, double y) PointsToDips(double x, double y)
         {
-            var xy = PointsToPixels(x, y, 96.0, 96.0);
-            return (xy.x, xy.y);
+            return PointsToPixels(x, y, 96.0, 96.0);
         }
 
         public static int DipToPoint(double v)

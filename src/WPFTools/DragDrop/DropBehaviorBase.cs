@@ -23,7 +23,7 @@ namespace FTM.Shared.Controls.WPFTools.DragDrop
         /// <summary>
         /// Counts DragOver calls so auto-scroll runs only on every eleventh one.
         /// </summary>
-        private int _canMove;
+        private int _dragOverCount;
 
         private class DropFeedbackContext : IDropVisualizerContext
         {
@@ -129,13 +129,13 @@ namespace FTM.Shared.Controls.WPFTools.DragDrop
             if (listBox == null)
                 return;
             
-            this._canMove++;
+            this._dragOverCount++;
             // DragOver fires repeatedly, so without this throttle the list would scroll on every
             // event. With offset 1, that is one unit per eleven events.
-            if (this._canMove <= 10)
+            if (this._dragOverCount <= 10)
                 return;
 
-            this._canMove = 0;
+            this._dragOverCount = 0;
 
             // Assumes the ListBox template contains a ScrollViewer; if none is found, the scroll
             // calls below throw.

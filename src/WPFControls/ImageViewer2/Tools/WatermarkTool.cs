@@ -39,8 +39,8 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
         public WaterMarkTool()
         {
             DefaultStyleKey = typeof(WaterMarkTool);
-            _matT = new Matrix();
-            _matrixTransform = new MatrixTransform(_matT);
+            _matrix = new Matrix();
+            _matrixTransform = new MatrixTransform(_matrix);
         }
 
         public Rect ViewPort
@@ -70,7 +70,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
             var n = (double) e.NewValue;
             // Vertical margin is the gap between the two copies of the text in the geometry, so
             // the geometry must be rebuilt before the tile size.
-            watermarktool.TextGeometry = GetWatermarkTextGeomerty(watermarktool, (string)d.GetValue(TextProperty), n, ((WaterMarkTool)d).FontSize, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
+            watermarktool.TextGeometry = GetWatermarkTextGeometry(watermarktool, (string)d.GetValue(TextProperty), n, watermarktool.FontSize, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
             watermarktool.UpdateViewPort();
         }
         public double VerticalMargin
@@ -95,7 +95,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
             // A null text is ignored and keeps the old geometry; an empty string is still built.
             if (str == null || watermarktool == null)
                 return;
-            watermarktool.TextGeometry = GetWatermarkTextGeomerty(watermarktool, str, (double)d.GetValue(VerticalMarginProperty), ((WaterMarkTool)d).FontSize, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
+            watermarktool.TextGeometry = GetWatermarkTextGeometry(watermarktool, str, (double)d.GetValue(VerticalMarginProperty), watermarktool.FontSize, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
             watermarktool.UpdateViewPort();
         }
         public string Text
@@ -111,7 +111,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
             var n = (double)e.NewValue;
             if (watermarktool.Text != null)
             {
-                watermarktool.TextGeometry = GetWatermarkTextGeomerty(watermarktool, (string)d.GetValue(TextProperty), (double)d.GetValue(VerticalMarginProperty), n, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
+                watermarktool.TextGeometry = GetWatermarkTextGeometry(watermarktool, (string)d.GetValue(TextProperty), (double)d.GetValue(VerticalMarginProperty), n, new FontFamily((string)d.GetValue(FontFamilyStringProperty)));
                 watermarktool.UpdateViewPort();
             }
         }
@@ -128,7 +128,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
             set { SetValue(AngleProperty, value); }
         }
 
-        private Matrix _matT;
+        private Matrix _matrix;
         private MatrixTransform _matrixTransform;
         public string FontFamilyString
         {
@@ -138,13 +138,12 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
         private static void OnFontFamilyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var watermarktool = d as WaterMarkTool;
-            var n = e.NewValue as string;
-            if (n == null || watermarktool == null)
+            var fontFamilyString = e.NewValue as string;
+            if (fontFamilyString == null || watermarktool == null)
                 return;
-            var fontFamilyString = n;
             if (watermarktool.Text != null)
             {
-                watermarktool.TextGeometry = GetWatermarkTextGeomerty(watermarktool, (string)d.GetValue(TextProperty), (double)d.GetValue(VerticalMarginProperty), ((WaterMarkTool)d).FontSize, new FontFamily(fontFamilyString));
+                watermarktool.TextGeometry = GetWatermarkTextGeometry(watermarktool, (string)d.GetValue(TextProperty), (double)d.GetValue(VerticalMarginProperty), watermarktool.FontSize, new FontFamily(fontFamilyString));
                 watermarktool.UpdateViewPort();
             }
         }
@@ -164,7 +163,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
             };
             // Requires the tool to sit directly inside an ImageViewer; otherwise _viewer is null
             // here.
-            _viewer.ZoomChanged += OnViewerPortViewChanged;
+            _viewer.ZoomChanged += OnViewerZoomChanged;
         }
 
         private ImageViewer _viewer;
@@ -184,15 +183,15 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
                 return;
             // Rotates by the difference between the current matrix angle and Angle, so repeated
             // calls do not add up; the turn is about the tool's centre.
-            _matT.RotateAt(GetAngleFromMatrix(_matT) - Angle, ActualWidth / 2, ActualHeight / 2);
-            _imageBrush.Transform = new MatrixTransform(_matT);
+            _matrix.RotateAt(GetAngleFromMatrix(_matrix) - Angle, ActualWidth / 2, ActualHeight / 2);
+            _imageBrush.Transform = new MatrixTransform(_matrix);
         }
         private double GetAngleFromMatrix(Matrix matrix)
         {
             // Angle of the matrix in degrees, taken from its first column.
             return Math.Atan2(matrix.M21, matrix.M11) * 180 / Math.PI;
         }
-        private void OnViewerPortViewChanged(object sender, ZoomEventArgs e)
+        private void OnViewerZoomChanged(object sender, ZoomEventArgs e)
         {
             var rect = e.ViewPortRect;
             Width = rect.Width;
@@ -203,7 +202,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
         /// Builds two copies of the text, the second shifted right by one text width and down by
         /// its height plus spacing, giving a staggered pattern when tiled.
         /// </summary>
-        private static GeometryGroup GetWatermarkTextGeomerty(WaterMarkTool owner, string text, double spacing, double fontSize, FontFamily fontFamily)
+        private static GeometryGroup GetWatermarkTextGeometry(WaterMarkTool owner, string text, double spacing, double fontSize, FontFamily fontFamily)
         {
             var geometryGroup = new GeometryGroup();
             Geometry geometry = new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(fontFamily, owner.FontStyle, owner.FontWeight, owner.FontStretch), fontSize, Brushes.Transparent)
@@ -230,9 +229,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools
         {
             get
             {
-                var m = _matT;
+                var m = _matrix;
                 // Divides by the zoom so the watermark keeps its screen size in the rendered
-                // output. Matrix is a value type, so _matT itself is not changed.
+                // output. Matrix is a value type, so _matrix itself is not changed.
                 m.Scale(1.0 / _viewer.Zoom, 1.0 / _viewer.Zoom);
                 // A frozen copy of the current brush, so the returned canvas does not follow later
                 // changes to the tool.

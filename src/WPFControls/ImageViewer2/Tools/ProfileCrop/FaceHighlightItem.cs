@@ -153,10 +153,10 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             }
         }
 
-        private void GoToState(string state, bool useTansition = false)
+        private void GoToState(string state, bool useTransition = false)
         {
             _currentCommonState = state;
-            VisualStateManager.GoToState(this, _currentCommonState, useTansition);
+            VisualStateManager.GoToState(this, _currentCommonState, useTransition);
         }
 
         /// <summary>

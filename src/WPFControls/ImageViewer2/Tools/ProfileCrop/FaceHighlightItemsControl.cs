@@ -58,10 +58,10 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             if (control == null) return;
             // Raises the event before storing the value and writes the field directly, so the
             // event fires even when the behaviour is being switched off, unlike the setter below.
-            var args = (bool) e.NewValue;
+            var isEnabled = (bool) e.NewValue;
             control.ChildEnabledChanged?.Invoke(
-                control, new FaceHighlightItemsEnabledArgs(args));
-            control._privateIsChildEnabled = args;
+                control, new FaceHighlightItemsEnabledArgs(isEnabled));
+            control._privateIsChildEnabled = isEnabled;
         }
 
         public bool BehaviorShowingItemsIsEnabled
@@ -190,7 +190,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             return new FaceHighlightItem { IsEnabled = ShowItemsOnStart };
         }
 
-        private bool IsRectEqualsWithPrecision(Rect rect1, Rect rect2, double percentPercision)
+        private bool IsRectEqualsWithPrecision(Rect rect1, Rect rect2, double percentPrecision)
         {
             // Two empty rects count as equal, so with no selected item and no selection rect the
             // click is treated as already on the selection.
@@ -205,13 +205,12 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             // Tolerance is a percentage of the narrower width and applies to all four edges:
             // widths 200 and 250 at 0.2 give 200/100*0.2 = 0.4, so every coordinate must differ by
             // under 0.4.
-            double percent = Math.Min(rect1.Width, rect2.Width)/100*percentPercision;
+            double percent = Math.Min(rect1.Width, rect2.Width)/100*percentPrecision;
             var height = Math.Abs(rect1.Height - rect2.Height) < percent;
             var width = Math.Abs(rect1.Width - rect2.Width) < percent;
             var x = Math.Abs(rect1.X - rect2.X) < percent;
             var y = Math.Abs(rect1.Y - rect2.Y) < percent;
-            var result = x && y && width && height;
-            return result;
+            return x && y && width && height;
         }
     }
 

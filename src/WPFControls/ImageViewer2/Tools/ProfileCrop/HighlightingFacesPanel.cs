@@ -53,7 +53,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             return Rect.Empty;
         }
 
-        private Rect CalChildPos(Rect refChildPos)
+        private Rect CalcChildPos(Rect refChildPos)
         {
             // Without data, or when the zoom is NaN or infinite, the child gets an empty rectangle
             // at the origin.
@@ -86,7 +86,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             foreach (FrameworkElement child in InternalChildren)
             {
                 var refChildPos = GetChildRefPos(child);
-                var childPos = CalChildPos(refChildPos);
+                var childPos = CalcChildPos(refChildPos);
                 child.Arrange(childPos);
             }
             return finalSize;

@@ -20,14 +20,14 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         private static double MinExponentialStep = .0001;
 
         // because of too small Viewport values represents as Infinity value 
-        private static double MaxPosibleZoom = 100d;
+        private static double MaxPossibleZoom = 100d;
         private static double Border_Thickness = 1;
-        private static Brush Boerder_Brush = new SolidColorBrush(Color.FromRgb(169, 169, 169));
+        private static Brush Border_Brush = new SolidColorBrush(Color.FromRgb(169, 169, 169));
 
         Grid _mainGrid;
         private Slider _zoomSlider;
         private ImageViewer _viewer;
-        private RectangleGeometry _backgroundGeomerty;
+        private RectangleGeometry _backgroundGeometry;
         private RectangleGeometry _cropGeometry;
         private Rectangle _cropRectangle;
         FaceHighlightItemsControl _faceItemsControl;
@@ -181,7 +181,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         /// Pairs a zoom range with a raw zoom; Value maps that raw zoom through the zoom service
         /// into slider units.
         /// </summary>
-        private class ExponenialRange
+        private class ExponentialRange
         {
             private IZoomService _zoomService;
             public double OriginalValue { get; private set; }
@@ -217,7 +217,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
                 get { return _zoomService.GetValue(OriginalValue); }
             }
 
-            public ExponenialRange(double start, double end, double value, IZoomService service)
+            public ExponentialRange(double start, double end, double value, IZoomService service)
             {
                 // End is assigned before Start so that a start equal to end nudges end down rather
                 // than start up.
@@ -251,7 +251,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             {
                 _cropRectangle = new Rectangle
                 {
-                    Stroke = Boerder_Brush,
+                    Stroke = Border_Brush,
                     StrokeThickness = Border_Thickness,
                     SnapsToDevicePixels = true,
                     HorizontalAlignment = HorizontalAlignment.Center,
@@ -361,7 +361,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
         {
             // Rebuilding the range from the current slider bounds keeps the bounds and only
             // updates the shown value.
-            var range = new ExponenialRange(_zoomSlider.Minimum, _zoomSlider.Maximum, e.Zoom, _zoomService);
+            var range = new ExponentialRange(_zoomSlider.Minimum, _zoomSlider.Maximum, e.Zoom, _zoomService);
             UpdateFaceHighlightRects(range.OriginalValue);
             SetValuesToZoomSlider(range);
         }
@@ -471,7 +471,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             return rect;
         }
 
-        private void SetValuesToZoomSlider(ExponenialRange range)
+        private void SetValuesToZoomSlider(ExponentialRange range)
         {
             UpdateFaceHighlightRects(range.OriginalValue);
             // The handler is detached while Minimum, Value and Maximum change, since each
@@ -492,7 +492,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             SetValuesToZoomSlider(range);
         }
 
-        private ExponenialRange CalculateLimitsSize()
+        private ExponentialRange CalculateLimitsSize()
         {
             var maxZoom = double.NaN;
             var minZoom = double.NaN;
@@ -508,9 +508,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
                 // Min zoom fits the longer image side into the restriction width, e.g. a 300 px
                 // square over a 3000x2000 image gives 0.1.
                 minZoom = _viewer.RestrictionRectangle.Width / Math.Max(imageRectangle.Height, imageRectangle.Width);
-                // When even the fit zoom exceeds MaxPosibleZoom, max is pulled just under min so
+                // When even the fit zoom exceeds MaxPossibleZoom, max is pulled just under min so
                 // the pair stays ordered.
-                if (minZoom > MaxPosibleZoom) maxZoom = minZoom - ProfileCropTool.MinExponentialStep;
+                if (minZoom > MaxPossibleZoom) maxZoom = minZoom - ProfileCropTool.MinExponentialStep;
             }
 
             // NaN or Infinity falls back to the boundary property; otherwise the computed value
@@ -521,7 +521,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             // A viewer zoom that is NaN or below the new minimum is clamped up to the minimum
             // before the slider is built from it.
             var currentZoom = double.IsNaN(_viewer.Zoom) || _viewer.Zoom < minZoom ? minZoom : _viewer.Zoom;
-            return new ExponenialRange(minZoom, maxZoom, currentZoom, _zoomService);
+            return new ExponentialRange(minZoom, maxZoom, currentZoom, _zoomService);
         }
 
         private void SetVisibleCropArea()
@@ -529,9 +529,9 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             var backgroundRectangle = new Rect(0, 0, _viewer.ActualWidth, _viewer.ActualHeight);
             _viewer.RestrictionRectangle = GetRestrictionBorder();
 
-            if (_backgroundGeomerty == null)
-                _backgroundGeomerty = new RectangleGeometry(backgroundRectangle);
-            _backgroundGeomerty.Rect = backgroundRectangle;
+            if (_backgroundGeometry == null)
+                _backgroundGeometry = new RectangleGeometry(backgroundRectangle);
+            _backgroundGeometry.Rect = backgroundRectangle;
 
             var cropRectangle = _viewer.RestrictionRectangle;
             if (_cropGeometry == null)
@@ -540,7 +540,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
 
             // The clip excludes the crop square from the full background, so the overlay covers
             // only the area outside the crop.
-            _mainGrid.Clip = new CombinedGeometry(GeometryCombineMode.Exclude, _backgroundGeomerty, _cropGeometry);
+            _mainGrid.Clip = new CombinedGeometry(GeometryCombineMode.Exclude, _backgroundGeometry, _cropGeometry);
         }
 
         private Rect GetNewViewPort(Rect selectedRect)
@@ -553,7 +553,7 @@ namespace FTM.Shared.Controls.WPFControls.ImageViewer2.Tools.ProfileCrop
             // A face too small for the current max zoom widens the slider and viewer maximum to
             // exactly the factor needed.
             if (zoomFactor > _viewer.MaxZoom)
-                SetValuesToZoomSlider(new ExponenialRange(_viewer.MinZoom, zoomFactor, zoomFactor, _zoomService));
+                SetValuesToZoomSlider(new ExponentialRange(_viewer.MinZoom, zoomFactor, zoomFactor, _zoomService));
 
             // Scales the selected rect from image pixels into view pixels at the new zoom.
             var imageRect = new Rect((Point)Vector.Multiply(zoomFactor, (Vector)selectedRect.Location), Vector.Multiply(zoomFactor, (Vector)selectedRect.Size));
