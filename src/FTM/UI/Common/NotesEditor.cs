@@ -61,7 +61,7 @@ namespace FTM.UI.Common
         /// <summary>
         /// RTF size at the last size check, used to see whether the note grew.
         /// </summary>
-        private int _lastByteSyze = 0;
+        private int _lastByteSize = 0;
         private static object activeSpeller;
 
         private NotesEditorPresenter _presenter;
@@ -953,17 +953,13 @@ namespace FTM.UI.Common
             Cursor cursor = this.Cursor;
             this.Cursor = Cursors.WaitCursor;
 
-            bool? tmp = (style & FontStyle.Bold) == FontStyle.Bold ? (bool?)add : null;
-            bool? fbold = tmp;
+            bool? fbold = (style & FontStyle.Bold) == FontStyle.Bold ? (bool?)add : null;
 
-            tmp = (style & FontStyle.Italic) == FontStyle.Italic ? (bool?)add : null;
-            bool? fitalic = tmp;
+            bool? fitalic = (style & FontStyle.Italic) == FontStyle.Italic ? (bool?)add : null;
 
-            tmp = (style & FontStyle.Underline) == FontStyle.Underline ? (bool?)add : null;
-            bool? funderline = tmp;
+            bool? funderline = (style & FontStyle.Underline) == FontStyle.Underline ? (bool?)add : null;
 
-            tmp = (style & FontStyle.Strikeout) == FontStyle.Strikeout ? (bool?)add : null;
-            bool? fstrikeout = tmp;
+            bool? fstrikeout = (style & FontStyle.Strikeout) == FontStyle.Strikeout ? (bool?)add : null;
 
             rtb.SetSelectionFontStyle(fbold, fitalic, funderline, fstrikeout);
 
@@ -1226,7 +1222,7 @@ namespace FTM.UI.Common
 
             // Over the limit only counts as a failure when the note also grew since the last
             // check, so edits that shrink an oversized note are still accepted and can be saved.
-            if (size > _noteSizeLimit && size > _lastByteSyze)
+            if (size > _noteSizeLimit && size > _lastByteSize)
             {
                 if (_autoSave) saveTimer.Stop();
                 // _noteSizeAlertShowing stops a second warning box from opening while one is
@@ -1258,7 +1254,7 @@ namespace FTM.UI.Common
             }
 
             // Percent of the limit used, rounded. Example: 524288 bytes of 1048576 gives 50.
-            int percent = Convert.ToInt32(((double)size / (double)_noteSizeLimit) * 100);
+            int percent = Convert.ToInt32(((double)size / _noteSizeLimit) * 100);
 
             // A non-empty note never shows 0%, so 0 always means empty. Example: 3000 bytes is
             // 0.29%, rounds to 0 and is shown as 1.
@@ -1290,7 +1286,7 @@ namespace FTM.UI.Common
             tipSize.SetToolTip(lblSizeBarUsed, tooltip);
             // This value is the baseline for the grew-since-last-check test above. After an undo
             // it holds the rolled-back size.
-            _lastByteSyze = size;
+            _lastByteSize = size;
 
             return ok;
         }
@@ -1921,7 +1917,7 @@ namespace FTM.UI.Common
 
             // The clipboard is used to paste the note's RTF after the title, and the user's
             // clipboard contents are put back afterwards.
-            IDataObject tmp = Clipboard.GetDataObject();
+            IDataObject savedClipboard = Clipboard.GetDataObject();
 
             Clipboard.SetText(rtb.Rtf, TextDataFormat.Rtf);
             _hiddenRTB.Paste();
@@ -1932,8 +1928,8 @@ namespace FTM.UI.Common
             fontSizeLabel = fontSizeLabel * 2; 
             rtfForPrinting = rtfForPrinting.Replace("\\fs17", "\\fs" + Convert.ToInt32(fontSizeLabel).ToString());
             rtfForPrinting = rtfForPrinting.Replace("\\fs20", "\\fs" + Convert.ToInt32(fontSizeLabel).ToString());
-            if (tmp != null)
-                Clipboard.SetDataObject(tmp);
+            if (savedClipboard != null)
+                Clipboard.SetDataObject(savedClipboard);
             else
                 Clipboard.Clear();
 
