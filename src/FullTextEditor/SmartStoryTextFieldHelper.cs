@@ -191,8 +191,8 @@ namespace FTM.Shared.Controls.FullTextEditor
                     case SmartStoryObjectType.Fact:
                         {
                             insertObject = RefreshCitationIDs(insertObject, dataManager);
-                            bool factHasBeenChanged = IsFactWithHWWasChanged(insertObject, dataManager);
-                            var selectedHistoricalWeather = (string) null;
+                            bool factHasBeenChanged = IsFactWithHWChanged(insertObject, dataManager);
+                            string selectedHistoricalWeather = null;
                             
                             try
                             {
@@ -214,7 +214,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                                 _historicalWeatherFacts.Add(factId, selectedHistoricalWeather);
                             }
                             string citationText = insertObject.citationIDs != null ? AddCitations(insertObject.citationIDs) : "";
-                            tf.Text = SetTextFieldText(dataManager, insertObject) + citationText;
+                            tf.Text = GetTextFieldText(dataManager, insertObject) + citationText;
 
                             if (citationText.Length > 0)
                             {
@@ -238,7 +238,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                         }
 
                     default:
-                        tf.Text = SetTextFieldText(dataManager, insertObject);
+                        tf.Text = GetTextFieldText(dataManager, insertObject);
                         break;
                 }
             }
@@ -259,7 +259,7 @@ namespace FTM.Shared.Controls.FullTextEditor
             ReloadDocumentHistoricalWeather(textControl, dataManager);
         }
 
-        private bool IsFactWithHWWasChanged(InsertableDataItem item, IDataService dataManager)
+        private bool IsFactWithHWChanged(InsertableDataItem item, IDataService dataManager)
         {
             if (!item.UseHistoricalWeather 
                 || item.Length == 0 
@@ -288,8 +288,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                 place = factInfo.Record?.Place?.Name;
             }
 
-            var hash = Utils.GenerateFactHash(date, place, hashStandard);
-            return hash;
+            return Utils.GenerateFactHash(date, place, hashStandard);
         }
 
         private static InsertableDataItem RefreshCitationIDs(InsertableDataItem item, IDataService dataManager)
@@ -377,7 +376,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                     {
                         var citationText = insertObject.citationIDs == null ? "" : AddCitations(insertObject.citationIDs);
 
-                        field.Text = SetTextFieldText(dataManager, insertObject) + citationText;
+                        field.Text = GetTextFieldText(dataManager, insertObject) + citationText;
 
                         FactID factId;
                         if (TryGetHistoricalWeatherId(insertObject, out factId))
@@ -544,7 +543,7 @@ namespace FTM.Shared.Controls.FullTextEditor
             return personNumber;
         }
 
-        private static string SetTextFieldText(IDataService dataManager, InsertableDataItem insertObject)
+        private static string GetTextFieldText(IDataService dataManager, InsertableDataItem insertObject)
         {
             string replacedText = "";
             switch (insertObject.ObjectType)
@@ -668,9 +667,9 @@ namespace FTM.Shared.Controls.FullTextEditor
 
                 case SmartStoryObjectType.SiblingCount:
                     {
-                        var fat = GetFamilyGroup(dataManager, (PersonID)insertObject.ObjectId);
+                        var family = GetFamilyGroup(dataManager, (PersonID)insertObject.ObjectId);
                         // A person without preferred parents has no known siblings.
-                        var siblingCount = (GetSiblings(fat)?.Count() ?? 1) - 1;
+                        var siblingCount = (GetSiblings(family)?.Count() ?? 1) - 1;
 
                         return siblingCount.ToCardinal("W");
                     }
@@ -733,7 +732,7 @@ namespace FTM.Shared.Controls.FullTextEditor
             textControl.Selection.Start = field.Start - 1;
             textControl.Selection.Length = field.Length;
 
-            string replacedText = SetTextFieldText(dataManager, item);
+            string replacedText = GetTextFieldText(dataManager, item);
             if (replacedText.Contains(@"\rtf1"))
             {
                 var plainReplacedText = RtfUtils.RtfToText(replacedText).TrimEnd('\r', '\n');
@@ -1035,7 +1034,7 @@ namespace FTM.Shared.Controls.FullTextEditor
                     }
                     else
                     {
-                        tf.Text = SetTextFieldText(dataManager, item);
+                        tf.Text = GetTextFieldText(dataManager, item);
                     }
                 }
             }
@@ -1153,18 +1152,12 @@ namespace FTM.Shared.Controls.FullTextEditor
 
         private static bool IsKeyAllowed(Keys key)
         {
-            var restrictedKeys = new List<Keys>
+            var allowedKeys = new List<Keys>
                                      {
                                          Keys.Down, Keys.Left, Keys.Right, Keys.Up, Keys.Home, Keys.End, Keys.Prior,
                                          Keys.Next
                                      };
-            var result = false;
-            if (restrictedKeys.Contains(key))
-            {
-                result = true;
-            }
-
-            return result;
+            return allowedKeys.Contains(key);
         }
 
         private static IEnumerable<IChild> GetSiblings(IRelationship parentRelationship)
