@@ -59,8 +59,8 @@ namespace FTM.Shared.Controls
         private Task _updateElapsedTimeTask;
         private CancellationTokenSource _cts;
 
-        private Button additinalActionButton;
-        private Func<Task<DialogResult?>> additinalActionButtonHandler;
+        private Button additionalActionButton;
+        private Func<Task<DialogResult?>> additionalActionButtonHandler;
 
         private Func<Task> cancelButtonHandler;
 
@@ -108,8 +108,7 @@ namespace FTM.Shared.Controls
 
                     textLabels[i].TextAlign = ContentAlignment.TopLeft;
 
-                    string sLabelStr = lblFormat;
-                    foreach (char c in sLabelStr)
+                    foreach (char c in lblFormat)
                     {
                         switch (c)
                         {
@@ -240,22 +239,22 @@ namespace FTM.Shared.Controls
             CancelButton = cancelButton;
             #endregion
 
-            #region Additinal Button
+            #region Additional Button
 
-            additinalActionButton = new Button();
-            additinalActionButton.Cursor = Cursors.Arrow;
-            additinalActionButton.Visible = false;
-            additinalActionButton.Enabled = false;
-            additinalActionButton.Name = "additinalButton";
-            additinalActionButton.TabIndex = widgetNum++;
-            additinalActionButton.Click += AdditinalActionButton_Click;
+            additionalActionButton = new Button();
+            additionalActionButton.Cursor = Cursors.Arrow;
+            additionalActionButton.Visible = false;
+            additionalActionButton.Enabled = false;
+            additionalActionButton.Name = "additinalButton";
+            additionalActionButton.TabIndex = widgetNum++;
+            additionalActionButton.Click += AdditionalActionButton_Click;
             if (lblElapsed != null)
             {
-                additinalActionButton.Location = new Point(0,  progressBar.Bottom + 26 + 15);
+                additionalActionButton.Location = new Point(0,  progressBar.Bottom + 26 + 15);
             }
             else
             {
-                additinalActionButton.Location = new Point(0, progressBar.Bottom + 13);
+                additionalActionButton.Location = new Point(0, progressBar.Bottom + 13);
             }
             #endregion
 
@@ -274,7 +273,7 @@ namespace FTM.Shared.Controls
                 Controls.Add(lblRemaining);
             }
             Controls.Add(cancelButton);
-            Controls.Add(additinalActionButton);
+            Controls.Add(additionalActionButton);
 
             Cursor = Cursors.WaitCursor;
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -391,7 +390,7 @@ namespace FTM.Shared.Controls
                     int scope = progressBar.Maximum - estStartPoint;
                     // Example: Maximum 200, estStartPoint 50, Minimum 0 and position 110 give
                     // scope 150 and (110 - 50) / 150 * 100 = 40.
-                    int percentComplete = (int)(((double)(position - progressBar.Minimum - estStartPoint)) / ((double)scope) * 100);
+                    int percentComplete = (int)(((double)(position - progressBar.Minimum - estStartPoint)) / scope * 100);
 
                     if(percentComplete > 10)
                     {
@@ -399,7 +398,7 @@ namespace FTM.Shared.Controls
                         // This projects the time for the whole scope, not the time left. Example:
                         // 20 s at 25% gives 20 / 25 * 100 = 80 s, plus the time spent before any
                         // restart.
-                        span = new TimeSpan(0, 0, (int)(((double)span.TotalSeconds) / percentComplete * 100));
+                        span = new TimeSpan(0, 0, (int)(span.TotalSeconds / percentComplete * 100));
                         span += restartTimeSpan;
                         lblRemaining.Text = GlobalStrings.ProgressBarEstimatedTime + string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
                     }
@@ -1225,17 +1224,17 @@ namespace FTM.Shared.Controls
             _updateInfo.Clear();
         }
 
-        #region Aditional Button
+        #region Additional Button
 
-        private async void AdditinalActionButton_Click(object sender, EventArgs e)
+        private async void AdditionalActionButton_Click(object sender, EventArgs e)
         {
-            if (additinalActionButtonHandler != null)
+            if (additionalActionButtonHandler != null)
             {
                 try
                 {
                     // The form is disabled only while the handler's task is still pending. A null
                     // result keeps the dialog open, and any exception is ignored.
-                    var runningTask = additinalActionButtonHandler();
+                    var runningTask = additionalActionButtonHandler();
 
                     if (!runningTask.IsCompleted)
                     {
@@ -1295,23 +1294,23 @@ namespace FTM.Shared.Controls
 
         public void ShowAditionalButton(string buttonText, Func<Task<DialogResult?>> btnClickHandler)
         {
-            additinalActionButton.Text = buttonText;
-            additinalActionButton.Enabled = true;
-            additinalActionButton.Visible = true;
-            additinalActionButtonHandler = btnClickHandler;
+            additionalActionButton.Text = buttonText;
+            additionalActionButton.Enabled = true;
+            additionalActionButton.Visible = true;
+            additionalActionButtonHandler = btnClickHandler;
 
             using (Graphics g = CreateGraphics())
             {
                 // Text wider than the space left of Cancel wraps instead of widening the button.
-                var desiredWidth = g.MeasureString(buttonText, additinalActionButton.Font, CLIENT_WIDTH - cancelButton.Width - 7 - 14);
-                additinalActionButton.Width = (int) desiredWidth.Width + additinalActionButton.Margin.Left + additinalActionButton.Margin.Right + additinalActionButton.Padding.Left + additinalActionButton.Padding.Right + 4;
+                var desiredWidth = g.MeasureString(buttonText, additionalActionButton.Font, CLIENT_WIDTH - cancelButton.Width - 7 - 14);
+                additionalActionButton.Width = (int) desiredWidth.Width + additionalActionButton.Margin.Left + additionalActionButton.Margin.Right + additionalActionButton.Padding.Left + additionalActionButton.Padding.Right + 4;
             }
 
             // Cancel is right-aligned 7 px from the edge, and the extra button ends 7 px to its
             // left. Example: width 415 and a 75 px Cancel put Cancel at x = 333, with the extra
             // button ending at 326.
             cancelButton.Location = new Point(CLIENT_WIDTH - cancelButton.Width - 7, cancelButton.Location.Y);
-            additinalActionButton.Location = new Point(CLIENT_WIDTH - cancelButton.Width - 14 - additinalActionButton.Width, additinalActionButton.Location.Y);
+            additionalActionButton.Location = new Point(CLIENT_WIDTH - cancelButton.Width - 14 - additionalActionButton.Width, additionalActionButton.Location.Y);
         }
 
         public void SetCancelButtonAsyncHandler(Func<Task> btnClickHandler)

@@ -98,10 +98,10 @@ namespace FTM.Shared.Controls.ImageProcessing
             {
                 var bgRegion = new Rect(0, 0, fullFrame.Width, fullFrame.Height);
                 var rcRegion = new Rect(
-                    TransformUtils.PixelToDip(metadata.Left, dpi.Item1),
-                    TransformUtils.PixelToDip(metadata.Top, dpi.Item2),
-                    TransformUtils.PixelToDip(metadata.Width, dpi.Item1),
-                    TransformUtils.PixelToDip(metadata.Height, dpi.Item2));
+                    TransformUtils.PixelToDip(metadata.Left, dpi.dpiX),
+                    TransformUtils.PixelToDip(metadata.Top, dpi.dpiY),
+                    TransformUtils.PixelToDip(metadata.Width, dpi.dpiX),
+                    TransformUtils.PixelToDip(metadata.Height, dpi.dpiY));
                 var combined = Geometry.Combine(new RectangleGeometry(bgRegion),
                                                 new RectangleGeometry(rcRegion),
                                                 GeometryCombineMode.Exclude, null);
@@ -109,7 +109,7 @@ namespace FTM.Shared.Controls.ImageProcessing
                 dc.DrawImage(fullFrame, bgRegion);
             }
             var rtb = new RenderTargetBitmap(fullFrame.PixelWidth, fullFrame.PixelHeight,
-                                             dpi.Item1, dpi.Item2, PixelFormats.Pbgra32);
+                                             dpi.dpiX, dpi.dpiY, PixelFormats.Pbgra32);
             rtb.Render(dv);
             // A frozen bitmap can be used from other threads and needs no change tracking.
             if ((!rtb.IsFrozen) && rtb.CanFreeze)
@@ -132,13 +132,13 @@ namespace FTM.Shared.Controls.ImageProcessing
                 }
                 dc.DrawImage(fullFrame, new Rect(0, 0, fullFrame.Width, fullFrame.Height));
                 dc.DrawRectangle(brush, null, new Rect(
-                    TransformUtils.PixelToDip(metadata.Left, dpi.Item1),
-                    TransformUtils.PixelToDip(metadata.Top, dpi.Item2),
-                    TransformUtils.PixelToDip(metadata.Width, dpi.Item1),
-                    TransformUtils.PixelToDip(metadata.Height, dpi.Item2)));
+                    TransformUtils.PixelToDip(metadata.Left, dpi.dpiX),
+                    TransformUtils.PixelToDip(metadata.Top, dpi.dpiY),
+                    TransformUtils.PixelToDip(metadata.Width, dpi.dpiX),
+                    TransformUtils.PixelToDip(metadata.Height, dpi.dpiY)));
             }
             var rtb = new RenderTargetBitmap(fullFrame.PixelWidth, fullFrame.PixelHeight,
-                                             dpi.Item1, dpi.Item2, PixelFormats.Pbgra32);
+                                             dpi.dpiX, dpi.dpiY, PixelFormats.Pbgra32);
             rtb.Render(dv);
             if ((!rtb.IsFrozen) && rtb.CanFreeze)
             {
@@ -166,18 +166,18 @@ namespace FTM.Shared.Controls.ImageProcessing
                 if (baseFrame != null)
                 {
                     dc.DrawImage(baseFrame, new Rect(0, 0, 
-                        TransformUtils.PixelToDip(fullSize.Width, dpi.Item1),
-                        TransformUtils.PixelToDip(fullSize.Height, dpi.Item2)));
+                        TransformUtils.PixelToDip(fullSize.Width, dpi.dpiX),
+                        TransformUtils.PixelToDip(fullSize.Height, dpi.dpiY)));
                 }
                 dc.DrawImage(rawFrame, new Rect(
-                    TransformUtils.PixelToDip(metadata.Left, dpi.Item1), 
-                    TransformUtils.PixelToDip(metadata.Top, dpi.Item2),
-                    TransformUtils.PixelToDip(metadata.Width, dpi.Item1), 
-                    TransformUtils.PixelToDip(metadata.Height, dpi.Item2)));
+                    TransformUtils.PixelToDip(metadata.Left, dpi.dpiX), 
+                    TransformUtils.PixelToDip(metadata.Top, dpi.dpiY),
+                    TransformUtils.PixelToDip(metadata.Width, dpi.dpiX), 
+                    TransformUtils.PixelToDip(metadata.Height, dpi.dpiY)));
             }
             var rtb = new RenderTargetBitmap(
                 fullSize.Width, fullSize.Height,
-                dpi.Item1, dpi.Item2, PixelFormats.Pbgra32);
+                dpi.dpiX, dpi.dpiY, PixelFormats.Pbgra32);
             rtb.Render(dv);
             if ((!rtb.IsFrozen) && rtb.CanFreeze)
             {
